@@ -1,0 +1,202 @@
+namespace FFMediaPlayer {
+    using System;
+    using System.Collections;
+    using System.Security.Principal;
+    using System.Windows.Forms;
+    using System.Threading;
+    using System.Runtime.Remoting;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Lifetime;
+    using System.Runtime.Remoting.Channels;
+    using System.Runtime.Remoting.Channels.Ipc;
+
+    /// <summary>
+    /// Remote command endpoint published over an IPC channel; one process serves it and a second
+    /// launch connects to it by the serving process id.
+    /// </summary>
+    public class MediaRemote : MarshalByRefObject {
+        private FFPlayer mediaPlayer;
+        private IChannel channel;
+        private string IpcName;
+
+        private MediaRemote(FFPlayer mediaPlayer) {
+            IpcName = "FFPlayerRemote." + System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
+            channel = ChannelServices.GetChannel("ipc");
+            // Reuse a channel already registered under the name "ipc"; only create and register
+            // one when none exists.
+            if(channel == null) {
+                channel = CreateChannel();
+                // Creation is retried for up to 5 seconds, forcing a collection and sleeping 20 ms
+                // between attempts, while CreateChannel keeps returning null.
+                DateTime T = DateTime.Now.AddSeconds(5);
+                while(DateTime.Now < T) {
+                    if(channel != null) break;
+                    GC.Collect();
+                    Thread.Sleep(20);
+                    channel = CreateChannel();
+                }
+                if(channel != null) {
+                    try {
+                        ChannelServices.RegisterChannel(channel, true);
+                    }
+                    catch(Exception exc) {
+                        MessageBox.Show(exc.ToString());
+                    }
+                }
+            }
+            this.mediaPlayer = mediaPlayer;
+        }
+
+        private IpcChannel CreateChannel() {
+            IpcChannel Channel = null;
+            try {
+                IDictionary properties = new Hashtable();
+                properties["portName"] = IpcName;
+                // Only one channel can hold this port name at a time.
+                properties["exclusiveAddressUse"] = true;
+                using(WindowsIdentity identity = WindowsIdentity.GetCurrent()) {
+                    // Access to the port is limited to the current Windows user name.
+                    properties["authorizedGroup"] = identity.Name;
+                }
+                Channel = new IpcChannel(properties, null, null);
+            }
+            catch(Exception) {
+            }
+            return Channel;
+        }
+
+        /// <summary>
+        /// Polls about every 20 ms until a remote answers or the given number of seconds passes;
+        /// returns null on timeout.
+        /// </summary>
+        public static MediaRemote WaitGetMediaRemote(int processId, int seconds) {
+            MediaRemote Remote = GetMediaRemote(processId);
+            DateTime T = DateTime.Now.AddSeconds(seconds);
+            while(Remote == null) {
+                Remote = GetMediaRemote(processId);
+                Thread.Sleep(20);
+                if(DateTime.Now > T)
+                    break;
+            }
+            return Remote;
+        }
+        public static MediaRemote GetMediaRemote(int processId) {
+            IpcChannel Channel;
+            try {
+                Channel = (IpcChannel)ChannelServices.GetChannel("ipc");
+            }
+            catch(Exception) {
+                Channel = null;
+            }
+            // A client needs a registered channel too; a plain IpcChannel with no port name is
+            // enough to send calls.
+            if(Channel == null) {
+                try {
+                    Channel = new IpcChannel();
+                    ChannelServices.RegisterChannel(Channel, true);
+                }
+                catch(Exception exc) {
+                    MessageBox.Show(exc.ToString());
+                    return null;
+                }
+            }
+            MediaRemote result = TryGetRemoteObject("ipc://FFPlayerRemote." + processId.ToString() + "/Remote");
+            return result;
+        }
+
+        private static MediaRemote TryGetRemoteObject(string name) {
+            // GetObject only builds a proxy and does not contact the server, so Test is called to
+            // find out whether the remote process actually answers.
+            MediaRemote result = (MediaRemote)Activator.GetObject(typeof(MediaRemote), name);
+            if(result != null) {
+                try {
+                    result.Test();
+                }
+                catch(RemotingException) {
+                    result = null;
+                }
+                catch(Exception exc) {
+                    MessageBox.Show(exc.ToString());
+                    try {
+                        result.Unregister();
+                    }
+                    catch(Exception exc1) {
+                        MessageBox.Show(exc1.ToString());
+                    }
+                    result = null;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Also reports whether the player's main form exists yet.
+        /// </summary>
+        public bool Test() {
+            return mediaPlayer.MainForm != null;
+        }
+
+        public static bool StartMediaRemote(FFPlayer mediaPlayer) {
+            bool Result = true;
+            if(Result) {
+                try {
+                    MediaRemote Remote = new MediaRemote(mediaPlayer);
+                    // Publishes the object under "Remote", the path GetMediaRemote appends to the
+                    // port URL.
+                    RemotingServices.Marshal(Remote, "Remote");
+                    mediaPlayer.MediaRemote = Remote;
+                }
+                catch(Exception exc) {
+                    MessageBox.Show(exc.ToString());
+                    Result = false;
+                }
+            }
+            return Result;
+        }
+        public void Unregister() {
+            try {
+                RemotingServices.Disconnect(this);
+            }
+            catch(Exception exc) {
+                MessageBox.Show(exc.ToString());
+            }
+            try {
+                ChannelServices.UnregisterChannel(channel);
+            }
+            catch(Exception exc) {
+                MessageBox.Show(exc.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Returning null gives the marshalled object an infinite lease, so it stays reachable for
+        /// the life of the process.
+        /// </summary>
+        public override Object InitializeLifetimeService() {
+            return null;
+        }
+
+        private delegate void OpenFilesDelegate(string[] files);
+        private delegate void StandardAction();
+        /// <summary>
+        /// Remote calls arrive on a remoting thread, so work is posted to the UI thread with
+        /// BeginInvoke; Restore is queued first, so the window is restored before the files are
+        /// handled.
+        /// </summary>
+        public void OpenFiles(string[] files) {
+            Restore();
+            mediaPlayer.MainForm.BeginInvoke(new OpenFilesDelegate(mediaPlayer.OpenFiles), new object[] { files });
+        }
+        public void AddFiles(string[] files) {
+            Restore();
+            mediaPlayer.MainForm.BeginInvoke(new OpenFilesDelegate(mediaPlayer.AddFiles), new object[] { files });
+        }
+        public void InsertFiles(string[] files) {
+            Restore();
+            mediaPlayer.MainForm.BeginInvoke(new OpenFilesDelegate(mediaPlayer.InsertFiles), new object[] { files });
+        }
+        public void Restore() {
+            mediaPlayer.MainForm.BeginInvoke(new StandardAction(mediaPlayer.Restore));
+        }
+    }
+}
