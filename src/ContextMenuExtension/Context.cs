@@ -456,7 +456,10 @@ namespace ContextMenuExtension
 					        files[i] = fileCS.ToString ();
 					}
 
-					(new OnOpenFilesDelegate(OnOpenFiles)).BeginInvoke(files, Control.ModifierKeys==Keys.Shift, Control.ModifierKeys==Keys.Control, null, null);
+					// The keys held at the drop come in grfKeyState (MK_SHIFT 4, MK_CONTROL 8), not in
+					// this thread's key state, which is the host's own under Mono.
+					int keys=grfKeyState & 0xC;
+					(new OnOpenFilesDelegate(OnOpenFiles)).BeginInvoke(files, keys==4, keys==8, null, null);
 				}
 			}
 			catch

@@ -73,7 +73,7 @@ namespace FFMediaPlayer
 		[DllImport("USER32.DLL", SetLastError = true)]
 		private static extern IntPtr GetForegroundWindow();
 
-		private FFMediaPlayer.CorePlayer.PlayerBase videoPlayer;
+		private CorePlayer.PlayerBase videoPlayer;
 		private Playlist playlist;
 		
         private MainForm mainForm;
@@ -910,7 +910,7 @@ namespace FFMediaPlayer
             } 
             else if (e.KeyData == keys.OpenFilesPlay)
             {
-                ShowFileDialog(false);
+                OpenFiles();
             }
             else if (e.KeyData == keys.OpenFilesAdd)
             {
@@ -918,7 +918,11 @@ namespace FFMediaPlayer
             }
             else if (e.KeyData == keys.OpenFilesInsert)
             {
-                ShowFileDialog(true);
+                InsertFiles(ShowFileDialog(true));
+            }
+            else if (e.KeyData == keys.OpenPreferences)
+            {
+                OpenPreferences();
             }
             else if (e.KeyData == keys.Exit)
             {
@@ -1266,7 +1270,7 @@ namespace FFMediaPlayer
 			}
 			set
 			{
-				if (fullscreen != value)
+				if (fullscreen != value && (!value || HasVideo))
 				{
 					// The preferences dialog is closed first because its owner may be the display
 					// being switched.

@@ -122,7 +122,6 @@ namespace FFMediaPlayer
             // 
             // FullscreenControls
             // 
-            this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.AutoValidate = System.Windows.Forms.AutoValidate.Disable;
             this.BackColor = System.Drawing.Color.LightGray;
             this.ClientSize = new System.Drawing.Size(608, 56);

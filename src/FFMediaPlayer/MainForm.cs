@@ -1248,6 +1248,11 @@ namespace FFMediaPlayer
                 | ControlStyles.OptimizedDoubleBuffer, true);
 
 			InitializeComponent();
+			// Mono lays out a hosted UserControl at its preferred size (0 x 0), not at the item's size,
+			// and does not pass the control's mouse presses on to the item.
+			volumeBar.ProgressBar.MinimumSize = volumeBar.Size;
+			volumeBar.ProgressBar.MouseDown += new MouseEventHandler(volumeBar_MouseDown);
+			volumeBar.ProgressBar.MouseUp += new MouseEventHandler(volumeBar_MouseUp);
 			Loc = new Localizer();
 
 			cursor = System.Windows.Forms.Cursor.Position;

@@ -37,7 +37,9 @@ namespace FFMediaPlayer {
                 }
                 if(channel != null) {
                     try {
-                        ChannelServices.RegisterChannel(channel, true);
+                        // ensureSecurity is false: Mono's IpcChannel is not securable and throws
+                        // for true. The port stays limited by authorizedGroup and exclusiveAddressUse.
+                        ChannelServices.RegisterChannel(channel, false);
                     }
                     catch(Exception exc) {
                         MessageBox.Show(exc.ToString());
@@ -93,7 +95,8 @@ namespace FFMediaPlayer {
             if(Channel == null) {
                 try {
                     Channel = new IpcChannel();
-                    ChannelServices.RegisterChannel(Channel, true);
+                    // Not secured: Mono's IpcChannel throws for ensureSecurity true.
+                    ChannelServices.RegisterChannel(Channel, false);
                 }
                 catch(Exception exc) {
                     MessageBox.Show(exc.ToString());

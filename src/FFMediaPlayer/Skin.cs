@@ -102,20 +102,20 @@ namespace FFMediaPlayer
         /// </summary>
         public void Initialize()
         {
-            string path = Path.Combine(Settings.GetInstallPath(), @"Skins\" + Name);
+            string path = Path.Combine(Settings.GetInstallPath(), "Skins", Name);
 
             if (ButtonBackImage != string.Empty)
-                BtnBackImage = Image.FromFile(Path.Combine(path, @"Images\" + ButtonBackImage));
+                BtnBackImage = Image.FromFile(Path.Combine(path, "Images", ButtonBackImage));
             if (ButtonOverImage != string.Empty)
-                BtnOverImage = Image.FromFile(Path.Combine(path, @"Images\" + ButtonOverImage));
+                BtnOverImage = Image.FromFile(Path.Combine(path, "Images", ButtonOverImage));
             if (ButtonPushedImage != string.Empty)
-                BtnPushedImage = Image.FromFile(Path.Combine(path, @"Images\" + ButtonPushedImage));
+                BtnPushedImage = Image.FromFile(Path.Combine(path, "Images", ButtonPushedImage));
             if (ButtonSplitterImage != string.Empty)
-                BtnSplitterImage = Image.FromFile(Path.Combine(path, @"Images\" + ButtonSplitterImage));
+                BtnSplitterImage = Image.FromFile(Path.Combine(path, "Images", ButtonSplitterImage));
             if (DropdownOverImage != string.Empty)
-                DropOverImage = Image.FromFile(Path.Combine(path, @"Images\" + DropdownOverImage));
+                DropOverImage = Image.FromFile(Path.Combine(path, "Images", DropdownOverImage));
             if (DropdownPushedImage != string.Empty)
-                DropPushImage = Image.FromFile(Path.Combine(path, @"Images\" + DropdownPushedImage));
+                DropPushImage = Image.FromFile(Path.Combine(path, "Images", DropdownPushedImage));
 
             // Every scheme is parsed, not only the active one, so SetScheme can switch without
             // further setup.

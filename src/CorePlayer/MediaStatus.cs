@@ -1,0 +1,9 @@
+namespace CorePlayer
+{
+	public enum MediaStatus
+	{
+		Stopped,
+		Paused,
+		Playing
+	}
+}

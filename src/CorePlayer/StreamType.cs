@@ -1,0 +1,11 @@
+namespace CorePlayer
+{
+	public enum StreamType
+	{
+		Video,
+		Audio,
+		Subtitle,
+		HiddenSubtitle,
+		DirectVobSub
+	}
+}
