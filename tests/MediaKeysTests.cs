@@ -9,6 +9,11 @@ namespace FFPlayer.Tests
 {
 	public class MediaKeysTests
 	{
+		static MediaKeysTests()
+		{
+			Install.WriteInstallPath();
+		}
+
 		private static void Press(FFMediaPlayer.FFPlayer player, string key, MediaStatus expected)
 		{
 			Process.Start("xdotool", "key " + key).WaitForExit();

@@ -1,9 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FFMediaPlayer;
-using Microsoft.Win32;
 using Xunit;
 
 namespace FFPlayer.Tests
@@ -21,12 +19,9 @@ namespace FFPlayer.Tests
 			return null;
 		}
 
-		static Preferences Open()
+		static PreferencesTests()
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			Directory.CreateDirectory(Path.Combine(dir, "Skins"));
-			Registry.Users.CreateSubKey(@".DEFAULT\SOFTWARE\DraneRa\FFPlayer").SetValue("InstallPath", dir);
-			return new Preferences(new Localizer());
+			Install.WriteInstallPath();
 		}
 
 		[Fact]
@@ -35,7 +30,7 @@ namespace FFPlayer.Tests
 			Settings.VideoSizingWindowed = VideoSizing.Crop;
 			Settings.SeekStepSize = 7;
 			Settings.UseYUV = false;
-			Preferences preferences = Open();
+			Preferences preferences = new Preferences(new Localizer());
 			bool sizingChanged = false;
 			preferences.VideoSizingChanged += delegate { sizingChanged = true; };
 			preferences.UpdatePreferences();
@@ -50,6 +45,18 @@ namespace FFPlayer.Tests
 			Assert.True(Settings.UseYUV);
 			Assert.True(sizingChanged);
 			preferences.Dispose();
+		}
+
+		[Fact]
+		public void OpenPreferencesKeyShowsTheDialogWithCurrentValues()
+		{
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			Settings.SeekStepSize = 9;
+			player.KeyDown(player, new KeyEventArgs(Settings.KeySettings.OpenPreferences));
+			Preferences preferences = Application.OpenForms.OfType<Preferences>().Single();
+			Assert.True(preferences.Visible);
+			Assert.Equal(9, ((NumericUpDown)Find(preferences, "SeekStepSize")).Value);
+			player.MediaRemote.Unregister();
 		}
 	}
 }

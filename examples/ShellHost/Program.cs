@@ -55,7 +55,6 @@ namespace ShellHost
 
 			public void GetDataHere(ref FORMATETC format, ref STGMEDIUM medium)
 			{
-				throw new NotImplementedException();
 			}
 
 			public int QueryGetData(ref FORMATETC format)

@@ -1,4 +1,3 @@
-using System;
 using DirectShowLib;
 
 namespace CorePlayer

@@ -1,11 +1,14 @@
 // Stand-in for DirectShow's filters (DirectShowLib's VideoRenderer, VideoMixingRenderer,
 // VideoMixingRenderer9, EnhancedVideoRenderer classes, the splitter and the renderers' pins).
 // A video renderer keeps the window and rectangles it is given and fills the destination
-// rectangle in that window with one flat colour; nothing is decoded.
+// rectangle in that window with one flat colour; nothing is decoded. The picture's outer 5 %
+// is a darker band, so what the source rectangle cuts off (overscan) can be seen.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows.Forms;
 
 namespace DirectShowLib
@@ -135,11 +138,12 @@ namespace DirectShowLib
 		internal WindowStyle style;
 		internal bool visible = true;
 		internal int width, height;
-		private SolidBrush brush;
+		private SolidBrush brush, edge;
 
 		internal VideoRendererBase(Color colour, string pin) : base(pin)
 		{
 			brush = new SolidBrush(colour);
+			edge = new SolidBrush(ControlPaint.Dark(colour, 0.2f));
 		}
 
 		/// <summary>Connects the input pin to a video stream of the given size.</summary>
@@ -183,8 +187,15 @@ namespace DirectShowLib
 			if (visible && width > 0)
 			{
 				Rectangle area = Area;
-				e.Graphics.SetClip(area);
-				e.Graphics.FillRectangle(brush, area.Left + destination.Left, area.Top + destination.Top, destination.Width, destination.Height);
+				Rectangle target = destination;
+				target.Offset(area.Location);
+				e.Graphics.SetClip(Rectangle.Intersect(area, target));
+				// the whole picture, scaled as the source rectangle is to the destination
+				float x = (float) target.Width / source.Width, y = (float) target.Height / source.Height;
+				RectangleF picture = new RectangleF(target.X - source.X * x, target.Y - source.Y * y, width * x, height * y);
+				e.Graphics.FillRectangle(edge, picture);
+				picture.Inflate(-picture.Width / 20, -picture.Height / 20);
+				e.Graphics.FillRectangle(brush, picture);
 			}
 		}
 
@@ -192,7 +203,8 @@ namespace DirectShowLib
 		{
 			pPages.cElems = 1;
 			pPages.pElems = Marshal.AllocCoTaskMem(16);
-			Marshal.Copy(GetType().GUID.ToByteArray(), 0, pPages.pElems, 16);
+			// one page, named after the filter's class
+			Marshal.Copy(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(GetType().FullName)), 0, pPages.pElems, 16);
 			return 0;
 		}
 	}
@@ -280,7 +292,6 @@ namespace DirectShowLib
 	/// <summary>The EVR draws into the whole client area of its window (no video window of its own).</summary>
 	public class EnhancedVideoRenderer : VideoRendererBase, IMFGetService, IMFVideoDisplayControl
 	{
-		internal MFVideoNormalizedRect normalizedSource;
 		internal MFVideoAspectRatioMode aspectRatioMode;
 
 		public EnhancedVideoRenderer() : base(Color.DarkOrange, "EVR Input0")
@@ -303,7 +314,7 @@ namespace DirectShowLib
 
 		public int SetVideoPosition(MFVideoNormalizedRect pnrcSource, DsRect prcDest)
 		{
-			normalizedSource = pnrcSource;
+			source = Rectangle.FromLTRB((int) (pnrcSource.left * width), (int) (pnrcSource.top * height), (int) (pnrcSource.right * width), (int) (pnrcSource.bottom * height));
 			if (prcDest != null)
 			{
 				destination = Rectangle.FromLTRB(prcDest.left, prcDest.top, prcDest.right, prcDest.bottom);

@@ -1,9 +1,10 @@
 /*
  * Stand-in for user32's low-level keyboard hook (SetWindowsHookEx with WH_KEYBOARD_LL,
- * CallNextHookEx, UnhookWindowsHookEx). The media keys XF86AudioPlay/Next/Prev/Stop are
- * grabbed on the X root window through a display connection of the hook's own; a thread
- * of its own reads their presses and calls the hook procedure with HC_ACTION, WM_KEYDOWN
- * and a KBDLLHOOKSTRUCT carrying the matching VK_MEDIA_* code, as Windows does.
+ * CallNextHookEx, UnhookWindowsHookEx). While a hook is set, the media keys XF86AudioPlay/Next/
+ * Prev/Stop are grabbed on the X root window through a display connection of the stand-in's own;
+ * a thread of its own reads their presses and calls the newest hook procedure with HC_ACTION,
+ * WM_KEYDOWN and a KBDLLHOOKSTRUCT carrying the matching VK_MEDIA_* code, as Windows does.
+ * CallNextHookEx hands the event to the hook set before it.
  */
 #include <stdint.h>
 #include <stdlib.h>
@@ -25,34 +26,40 @@ typedef struct {
 	uintptr_t dwExtraInfo;
 } KBDLLHOOKSTRUCT;
 
+struct hook {
+	HOOKPROC proc;
+	struct hook *next;	/* set before this one */
+};
+
 static const KeySym media_syms[MEDIA_KEYS] = { XF86XK_AudioPlay, XF86XK_AudioNext, XF86XK_AudioPrev, XF86XK_AudioStop };
 /* VK_MEDIA_PLAY_PAUSE, VK_MEDIA_NEXT_TRACK, VK_MEDIA_PREV_TRACK, VK_MEDIA_STOP */
 static const uint32_t media_vks[MEDIA_KEYS] = { 0xB3, 0xB0, 0xB1, 0xB2 };
 
-struct hook {
-	HOOKPROC proc;
-	Display *display;
-	KeyCode keycodes[MEDIA_KEYS];
-	int stop[2];	/* a byte written to this pipe ends the thread */
-	pthread_t thread;
-};
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+static struct hook *chain;	/* newest first */
+static Display *display;
+static KeyCode keycodes[MEDIA_KEYS];
+static int stop[2];	/* a byte written to this pipe ends the thread */
+static pthread_t thread;
 
 static void *hook_thread(void *arg)
 {
-	struct hook *h = arg;
-	struct pollfd fds[2] = { { ConnectionNumber(h->display), POLLIN, 0 }, { h->stop[0], POLLIN, 0 } };
+	struct pollfd fds[2] = { { ConnectionNumber(display), POLLIN, 0 }, { stop[0], POLLIN, 0 } };
 	XEvent ev;
 	int i;
 
 	for (;;) {
-		while (XPending(h->display)) {
-			XNextEvent(h->display, &ev);
+		while (XPending(display)) {
+			XNextEvent(display, &ev);
 			if (ev.type != KeyPress)
 				continue;
 			for (i = 0; i < MEDIA_KEYS; i++)
-				if (h->keycodes[i] && h->keycodes[i] == ev.xkey.keycode) {
+				if (keycodes[i] && keycodes[i] == ev.xkey.keycode) {
 					KBDLLHOOKSTRUCT kb = { media_vks[i], ev.xkey.keycode, 0, ev.xkey.time, 0 };
-					h->proc(HC_ACTION, WM_KEYDOWN, (intptr_t)&kb);
+					pthread_mutex_lock(&lock);
+					if (chain)
+						chain->proc(HC_ACTION, WM_KEYDOWN, (intptr_t)&kb);
+					pthread_mutex_unlock(&lock);
 				}
 		}
 		if (poll(fds, 2, -1) > 0 && fds[1].revents)
@@ -63,48 +70,69 @@ static void *hook_thread(void *arg)
 void *SetWindowsHookEx(int idHook, HOOKPROC proc, void *hMod, uint32_t threadId)
 {
 	struct hook *h;
-	Window root;
 	int i;
 
 	if (idHook != WH_KEYBOARD_LL)
 		return NULL;
-	XInitThreads();
-	h = calloc(1, sizeof *h);
+	pthread_mutex_lock(&lock);
+	if (chain == NULL) {
+		XInitThreads();
+		display = XOpenDisplay(NULL);
+		if (display == NULL || pipe(stop) != 0) {
+			if (display)
+				XCloseDisplay(display);
+			pthread_mutex_unlock(&lock);
+			return NULL;
+		}
+		for (i = 0; i < MEDIA_KEYS; i++) {
+			keycodes[i] = XKeysymToKeycode(display, media_syms[i]);
+			if (keycodes[i])
+				XGrabKey(display, keycodes[i], AnyModifier, DefaultRootWindow(display), True, GrabModeAsync, GrabModeAsync);
+		}
+		XSync(display, False);
+		pthread_create(&thread, NULL, hook_thread, NULL);
+	}
+	h = malloc(sizeof *h);
 	h->proc = proc;
-	h->display = XOpenDisplay(NULL);
-	if (h->display == NULL || pipe(h->stop) != 0) {
-		if (h->display)
-			XCloseDisplay(h->display);
-		free(h);
-		return NULL;
-	}
-	root = DefaultRootWindow(h->display);
-	for (i = 0; i < MEDIA_KEYS; i++) {
-		h->keycodes[i] = XKeysymToKeycode(h->display, media_syms[i]);
-		if (h->keycodes[i])
-			XGrabKey(h->display, h->keycodes[i], AnyModifier, root, True, GrabModeAsync, GrabModeAsync);
-	}
-	XSync(h->display, False);
-	pthread_create(&h->thread, NULL, hook_thread, h);
+	h->next = chain;
+	chain = h;
+	pthread_mutex_unlock(&lock);
 	return h;
 }
 
-/* There is one hook in the chain, so no next procedure to hand the event to. */
+/* Called from inside a hook procedure, on the hook thread, which holds the lock. */
 intptr_t CallNextHookEx(void *hhk, int code, uintptr_t wParam, intptr_t lParam)
 {
-	return 0;
+	struct hook *h = hhk;
+
+	if (h == NULL || h->next == NULL)
+		return 0;
+	return h->next->proc(code, wParam, lParam);
 }
 
 int UnhookWindowsHookEx(void *hhk)
 {
-	struct hook *h = hhk;
+	struct hook **p;
+	int last;
 
-	if (h == NULL || write(h->stop[1], "", 1) != 1)
+	pthread_mutex_lock(&lock);
+	for (p = &chain; *p && *p != hhk; p = &(*p)->next)
+		;
+	if (*p == NULL) {
+		pthread_mutex_unlock(&lock);
 		return 0;
-	pthread_join(h->thread, NULL);
-	XCloseDisplay(h->display);	/* releases the grabs */
-	close(h->stop[0]);
-	close(h->stop[1]);
-	free(h);
+	}
+	*p = (*p)->next;
+	free(hhk);
+	last = chain == NULL;
+	pthread_mutex_unlock(&lock);
+	if (last) {
+		/* the thread ends, and closing the connection releases the grabs */
+		if (write(stop[1], "", 1) == 1)
+			pthread_join(thread, NULL);
+		XCloseDisplay(display);
+		close(stop[0]);
+		close(stop[1]);
+	}
 	return 1;
 }
