@@ -37,10 +37,18 @@ namespace FFPlayer.Tests
 				w.Write(new byte[80000]);
 			}
 			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new[] { wav });
-			Assert.Equal(MediaStatus.Playing, player.Status);
-			Press(player, "XF86AudioPlay", MediaStatus.Paused);
-			Press(player, "XF86AudioPlay", MediaStatus.Playing);
-			Press(player, "XF86AudioStop", MediaStatus.Stopped);
+			try
+			{
+				Assert.Equal(MediaStatus.Playing, player.Status);
+				Press(player, "XF86AudioPlay", MediaStatus.Paused);
+				Press(player, "XF86AudioPlay", MediaStatus.Playing);
+				Press(player, "XF86AudioStop", MediaStatus.Stopped);
+			}
+			finally
+			{
+				// One remote object per process: the next player in this run publishes its own.
+				player.MediaRemote.Unregister();
+			}
 		}
 	}
 }

@@ -51,12 +51,19 @@ namespace FFPlayer.Tests
 		public void OpenPreferencesKeyShowsTheDialogWithCurrentValues()
 		{
 			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
-			Settings.SeekStepSize = 9;
-			player.KeyDown(player, new KeyEventArgs(Settings.KeySettings.OpenPreferences));
-			Preferences preferences = Application.OpenForms.OfType<Preferences>().Single();
-			Assert.True(preferences.Visible);
-			Assert.Equal(9, ((NumericUpDown)Find(preferences, "SeekStepSize")).Value);
-			player.MediaRemote.Unregister();
+			try
+			{
+				Settings.SeekStepSize = 9;
+				player.KeyDown(player, new KeyEventArgs(Settings.KeySettings.OpenPreferences));
+				Preferences preferences = Application.OpenForms.OfType<Preferences>().Single();
+				Assert.True(preferences.Visible);
+				Assert.Equal(9, ((NumericUpDown)Find(preferences, "SeekStepSize")).Value);
+			}
+			finally
+			{
+				// One remote object per process: the next player in this run publishes its own.
+				player.MediaRemote.Unregister();
+			}
 		}
 	}
 }

@@ -1,0 +1,39 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using FFMediaPlayer;
+using Xunit;
+
+namespace FFPlayer.Tests
+{
+	public class SecondLaunchTests
+	{
+		static SecondLaunchTests()
+		{
+			Install.WriteInstallPath();
+		}
+
+		[Fact]
+		public void SecondStartAddsItsFilesThroughTheRunningPlayersRemote()
+		{
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			try
+			{
+				string file = Path.GetTempFileName();
+				MediaRemote remote = MediaRemote.WaitGetMediaRemote(Process.GetCurrentProcess().Id, 5);
+				remote.AddFiles(new[] { "/a", file, file });
+				DateTime timeout = DateTime.Now.AddSeconds(3);
+				while (player.Playlist.Length < 2 && DateTime.Now < timeout)
+				{
+					Application.DoEvents();
+				}
+				Assert.Equal(2, player.Playlist.Length);
+			}
+			finally
+			{
+				player.MediaRemote.Unregister();
+			}
+		}
+	}
+}
