@@ -303,7 +303,7 @@ namespace DirectShowLib
 
 		public int put_WindowStyle(WindowStyle WindowStyle)
 		{
-			return Video(v => v.style = WindowStyle);
+			return Video(v => { });
 		}
 
 		public int put_Visible(OABool Visible)

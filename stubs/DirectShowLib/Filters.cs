@@ -1,7 +1,8 @@
 // Stand-in for DirectShow's filters (DirectShowLib's VideoRenderer, VideoMixingRenderer,
 // VideoMixingRenderer9, EnhancedVideoRenderer classes, the splitter and the renderers' pins).
 // A video renderer keeps the window and rectangles it is given and fills the destination
-// rectangle in that window with one flat colour; nothing is decoded. The picture's outer 5 %
+// rectangle in that window with one flat colour; nothing is decoded, and the rendering settings
+// the player passes (modes, mixing, deinterlacing) are accepted without effect. The picture's outer 5 %
 // is a darker band, so what the source rectangle cuts off (overscan) can be seen.
 using System;
 using System.Collections.Generic;
@@ -135,7 +136,6 @@ namespace DirectShowLib
 	{
 		protected Control owner;
 		internal Rectangle window, source, destination;
-		internal WindowStyle style;
 		internal bool visible = true;
 		internal int width, height;
 		private SolidBrush brush, edge;
@@ -219,8 +219,6 @@ namespace DirectShowLib
 
 	public class VideoMixingRenderer : VideoRendererBase, IVMRFilterConfig, IVMRAspectRatioControl
 	{
-		internal VMRMode mode;
-		internal VMRAspectRatioMode aspectRatioMode;
 
 		public VideoMixingRenderer() : base(Color.SteelBlue, "VMR Input0")
 		{
@@ -228,25 +226,17 @@ namespace DirectShowLib
 
 		public int SetRenderingMode(VMRMode Mode)
 		{
-			mode = Mode;
 			return 0;
 		}
 
 		public int SetAspectRatioMode(VMRAspectRatioMode lpAMARMode)
 		{
-			aspectRatioMode = lpAMARMode;
 			return 0;
 		}
 	}
 
 	public class VideoMixingRenderer9 : VideoRendererBase, IVMRFilterConfig9, IVMRAspectRatioControl9, IVMRMixerControl9, IVMRDeinterlaceControl9
 	{
-		internal int streams;
-		internal VMR9RenderPrefs prefs;
-		internal VMR9Mode mode;
-		internal VMRAspectRatioMode aspectRatioMode;
-		internal VMR9MixerPrefs mixerPrefs;
-		internal VMR9DeinterlacePrefs deinterlacePrefs;
 
 		public VideoMixingRenderer9() : base(Color.SeaGreen, "VMR Input0")
 		{
@@ -254,37 +244,31 @@ namespace DirectShowLib
 
 		public int SetNumberOfStreams(int dwMaxStreams)
 		{
-			streams = dwMaxStreams;
 			return 0;
 		}
 
 		public int SetRenderingPrefs(VMR9RenderPrefs dwRenderFlags)
 		{
-			prefs = dwRenderFlags;
 			return 0;
 		}
 
 		public int SetRenderingMode(VMR9Mode Mode)
 		{
-			mode = Mode;
 			return 0;
 		}
 
 		public int SetAspectRatioMode(VMRAspectRatioMode dwARMode)
 		{
-			aspectRatioMode = dwARMode;
 			return 0;
 		}
 
 		public int SetMixingPrefs(VMR9MixerPrefs dwMixerPrefs)
 		{
-			mixerPrefs = dwMixerPrefs;
 			return 0;
 		}
 
 		public int SetDeinterlacePrefs(VMR9DeinterlacePrefs dwDeinterlacePrefs)
 		{
-			deinterlacePrefs = dwDeinterlacePrefs;
 			return 0;
 		}
 	}
@@ -292,8 +276,6 @@ namespace DirectShowLib
 	/// <summary>The EVR draws into the whole client area of its window (no video window of its own).</summary>
 	public class EnhancedVideoRenderer : VideoRendererBase, IMFGetService, IMFVideoDisplayControl
 	{
-		internal MFVideoAspectRatioMode aspectRatioMode;
-
 		public EnhancedVideoRenderer() : base(Color.DarkOrange, "EVR Input0")
 		{
 		}
@@ -325,7 +307,6 @@ namespace DirectShowLib
 
 		public int SetAspectRatioMode(MFVideoAspectRatioMode dwAspectRatioMode)
 		{
-			aspectRatioMode = dwAspectRatioMode;
 			return 0;
 		}
 
