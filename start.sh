@@ -5,7 +5,7 @@
 # so that the process looks like FF Player to SingleApplication, as on Windows.
 here=$(cd "$(dirname "$0")" && pwd)
 out=${FFPLAYER_OUT:-$here/bin/Debug/net48}
-[ -f "$out/FFPlayer.exe" ] || { echo "build first: dotnet build FFPlayer.sln" >&2; exit 1; }
+[ -f "$out/FFPlayer.exe" ] || { echo "build first: dotnet build FFPlayer.slnx" >&2; exit 1; }
 mkdir -p "$out/runtime"
 [ -x "$out/runtime/FFPlayer.exe" ] || cp "$(readlink -f "$(command -v mono)")" "$out/runtime/FFPlayer.exe"
 reg=/etc/mono/registry/Users/.default/software/dranera/ffplayer

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -42,6 +46,49 @@ namespace FFPlayer.Tests
 			q.Load();
 			Assert.Equal(p.Items.Select(i => i.File.FullName), q.Items.Select(i => i.File.FullName));
 			Assert.Equal(2, Playlist.ListView.Items.Count);
+		}
+
+		static IEnumerable<ToolStrip> ToolStrips(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c is ToolStrip)
+					yield return (ToolStrip)c;
+				foreach (ToolStrip t in ToolStrips(c))
+					yield return t;
+			}
+		}
+
+		static void Pointer(string action)
+		{
+			Process.Start("xdotool", action).WaitForExit();
+			DateTime end = DateTime.Now.AddMilliseconds(300);
+			while (DateTime.Now < end)
+				Application.DoEvents();
+		}
+
+		[Fact]
+		public void DraggingAlongTheVolumeBarFollowsThePointer()
+		{
+			Install.WriteInstallPath();
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			try
+			{
+				player.MainForm.Show();
+				SkinnedProgressBar bar = ToolStrips(player.MainForm).SelectMany(t => t.Items.OfType<SkinnedToolStripProgessBar>()).Single().ProgressBar;
+				Pointer("sleep 0");
+				Point right = bar.PointToScreen(new Point(bar.Width - 4, bar.Height / 2));
+				Pointer("mousemove " + right.X + " " + right.Y + " mousedown 1");
+				Assert.True(player.Volume > 90);
+				Pointer("mousemove " + (right.X - bar.Width) + " " + right.Y);
+				Pointer("mouseup 1");
+				Assert.True(player.Volume < 10);
+			}
+			finally
+			{
+				player.MainForm.Hide();
+				player.MediaRemote.Unregister();
+			}
 		}
 	}
 }

@@ -50,5 +50,23 @@ namespace FFPlayer.Tests
 				player.MediaRemote.Unregister();
 			}
 		}
+
+		[Fact]
+		public void PlayerProcessEndsOnExitAfterAMediaKey()
+		{
+			// A display of its own: the players of this process hold the media keys of the tests' display.
+			string run = "mono FFPlayer.exe /remote & w=$(xdotool search --sync --onlyvisible --name 'FF Player'); "
+				+ "xdotool key XF86AudioPlay; xdotool key --window $w alt+F4; wait";
+			ProcessStartInfo start = new ProcessStartInfo("xvfb-run", "-a bash -c \"" + run + "\"");
+			start.UseShellExecute = false;
+			start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+			Process display = Process.Start(start);
+			bool ended = display.WaitForExit(30000);
+			if (!ended)
+			{
+				Process.Start("pkill", "-f \"^mono FFPlayer.exe /remote\"").WaitForExit();
+			}
+			Assert.True(ended);
+		}
 	}
 }

@@ -1249,10 +1249,11 @@ namespace FFMediaPlayer
 
 			InitializeComponent();
 			// Mono lays out a hosted UserControl at its preferred size (0 x 0), not at the item's size,
-			// and does not pass the control's mouse presses on to the item.
+			// and does not pass the control's mouse presses and moves on to the item.
 			volumeBar.ProgressBar.MinimumSize = volumeBar.Size;
 			volumeBar.ProgressBar.MouseDown += new MouseEventHandler(volumeBar_MouseDown);
 			volumeBar.ProgressBar.MouseUp += new MouseEventHandler(volumeBar_MouseUp);
+			volumeBar.ProgressBar.MouseMove += new MouseEventHandler(volumeBar_MouseMove);
 			Loc = new Localizer();
 
 			cursor = System.Windows.Forms.Cursor.Position;

@@ -62,12 +62,10 @@ int StrCmpLogicalW(const WCHAR *x, const WCHAR *y)
 }
 
 /* user32 */
-int SendMessage(int hWnd, unsigned int msg, int wParam, int lParam) { return 0; }
 int SetForegroundWindow(void *hWnd) { return 1; }
 int ShowWindow(void *hWnd, int nCmdShow) { return 1; }
 int IsIconic(void *hWnd) { return 0; }
 int GetWindowLongA(void *hWnd, int nIndex) { return 0; }
-int SystemParametersInfoW(unsigned int action, unsigned int param, unsigned int *value, unsigned int flags) { return 1; }
 int SystemParametersInfo(unsigned int action, unsigned int param, unsigned int *value, unsigned int flags) { return 1; }
 
 static Display *open_display(void)
