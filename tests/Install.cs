@@ -10,7 +10,8 @@ namespace FFPlayer.Tests
 		/// </summary>
 		internal static void WriteInstallPath()
 		{
-			Registry.Users.CreateSubKey(@".DEFAULT\SOFTWARE\DraneRa\FFPlayer").SetValue("InstallPath", AppDomain.CurrentDomain.BaseDirectory);
+			using (RegistryKey key = Registry.Users.CreateSubKey(@".DEFAULT\SOFTWARE\DraneRa\FFPlayer"))
+				key.SetValue("InstallPath", AppDomain.CurrentDomain.BaseDirectory);
 		}
 	}
 }
