@@ -35,7 +35,7 @@ namespace FFMediaPlayer
 			this.form = form;
 			hookProc = new HookProc(KeyboardHookProc);
 			hookHandle = SetWindowsHookEx(WH_KEYBOARD_LL, hookProc, Marshal.GetHINSTANCE(typeof(UserActivityHook).Module), 0);
-			Application.ApplicationExit += delegate { UnhookWindowsHookEx(hookHandle); };
+			form.Disposed += delegate { UnhookWindowsHookEx(hookHandle); };
 		}
 
 		private IntPtr KeyboardHookProc(int nCode, IntPtr wParam, IntPtr lParam)
