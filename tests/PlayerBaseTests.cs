@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using CorePlayer;
+using DirectShowLib;
 using FFMediaPlayer;
 using Xunit;
 
@@ -48,12 +49,12 @@ namespace FFPlayer.Tests
 			return file;
 		}
 
-		private static PlayerBase NewPlayer(Form form)
+		private static T NewPlayer<T>(Form form) where T : PlayerBase, new()
 		{
 			Panel panel = new Panel();
 			form.Controls.Add(panel);
 			form.Show();
-			PlayerBase player = new PlayerBase();
+			T player = new T();
 			player.Initialize(panel, new Form());
 			return player;
 		}
@@ -63,7 +64,7 @@ namespace FFPlayer.Tests
 		{
 			using (NotifyForm form = new NotifyForm())
 			{
-				PlayerBase player = NewPlayer(form);
+				PlayerBase player = NewPlayer<PlayerBase>(form);
 				player.Open(WriteAvi("vids", "auds", "auds"));
 				Assert.Equal(MediaStatus.Playing, player.Status);
 				Assert.Equal(10000000, player.Duration);
@@ -90,6 +91,44 @@ namespace FFPlayer.Tests
 			}
 		}
 
+		[DllImport("libwin32stub.so")]
+		private static extern bool SystemParametersInfo(uint uAction, uint uParam, ref uint lpvParam, uint flags);
+
+		[Fact]
+		public void ScreensaverIsOffWhileDisabledAndOnAgainAfterRestore()
+		{
+			uint active = 0;
+			ScreenSaverPreventer.DisableScreenSaving();
+			SystemParametersInfo(16, 0, ref active, 0);
+			Assert.Equal(0u, active);
+			ScreenSaverPreventer.RestoreScreenSaving();
+			SystemParametersInfo(16, 0, ref active, 0);
+			Assert.Equal(1u, active);
+		}
+
+		/// <summary>VMR9 with its source position recorded.</summary>
+		private class Vmr9 : PlayerVMR9, IBasicVideo2
+		{
+			public int[] Source;
+			public void Apply(VideoFrame frame) { basicVideo = this; ApplyVideoPosition(frame); }
+			public int GetVideoSize(out int pWidth, out int pHeight) { pWidth = pHeight = 0; return 0; }
+			public int SetSourcePosition(int Left, int Top, int Width, int Height) { Source = new[] { Left, Top, Width, Height }; return 0; }
+			public int SetDestinationPosition(int Left, int Top, int Width, int Height) { return 0; }
+			public int GetPreferredAspectRatio(out int plAspectX, out int plAspectY) { plAspectX = plAspectY = 0; return 0; }
+		}
+
+		[Fact]
+		public void Vmr9ScalesTheWholeCroppedSourceWidthByThePixelAspect()
+		{
+			using (Form form = new Form())
+			{
+				Vmr9 player = NewPlayer<Vmr9>(form);
+				player.Open(WriteAvi("vids"));
+				player.Apply(new VideoFrame(320, 240, 4.0 / 3.0, 0.05f, 1.5, new Size(800, 400), VideoSizing.Fit));
+				Assert.Equal(new[] { 16, 12, 432, 216 }, player.Source);
+			}
+		}
+
 		[Fact]
 		public void FileTheGraphCannotRenderThrows()
 		{
@@ -97,7 +136,7 @@ namespace FFPlayer.Tests
 			File.WriteAllText(file, "RIFF text");
 			using (Form form = new Form())
 			{
-				Assert.Throws<COMException>(() => NewPlayer(form).Open(file));
+				Assert.Throws<COMException>(() => NewPlayer<PlayerBase>(form).Open(file));
 			}
 		}
 

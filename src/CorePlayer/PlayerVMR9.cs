@@ -78,9 +78,9 @@ namespace CorePlayer
 				
 			if(source != null)
 			{
-				// The aspect factor multiplies only source.right before left is subtracted.
+				// The aspect factor multiplies the width, right less left.
 				// Example: aspect 1.5, left 0, right 640 gives width 960.
-				basicVideo.SetSourcePosition(source.left, source.top, (int) (videoFrame.VideoPixelAspect * source.right- source.left), source.bottom - source.top);				
+				basicVideo.SetSourcePosition(source.left, source.top, (int) (videoFrame.VideoPixelAspect * (source.right- source.left)), source.bottom - source.top);				
 			}
 
 			if(destination != null)

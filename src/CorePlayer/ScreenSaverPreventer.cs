@@ -58,7 +58,7 @@ namespace CorePlayer
 			// This does nothing unless saving was disabled, so a second call has no effect.
 			if (disabled)
 			{
-				SystemParametersInfo(SPI_SETSCREENSAVERACTIVE, 0, ref prevActive, 0);
+				SystemParametersInfo(SPI_SETSCREENSAVERACTIVE, prevActive, ref prevActive, 0);
 				
 				if (!usePowerPolicies)
 				SetThreadExecutionState(prevState);

@@ -3,7 +3,8 @@
  * through DllImport. Mono maps those DLL names to this library (App.config, dllmap).
  * Window functions with no meaning here return plain success values; StrCmpLogicalW does
  * the real comparison; GetForegroundWindow asks the X server which top-level window has focus,
- * ShowCursor hides the X pointer (XFixes) while its display count is below zero.
+ * ShowCursor hides the X pointer (XFixes) while its display count is below zero,
+ * SystemParametersInfo keeps the screensaver's on/off flag.
  */
 #include <stdint.h>
 #include <stddef.h>
@@ -66,7 +67,18 @@ int SetForegroundWindow(void *hWnd) { return 1; }
 int ShowWindow(void *hWnd, int nCmdShow) { return 1; }
 int IsIconic(void *hWnd) { return 0; }
 int GetWindowLongA(void *hWnd, int nIndex) { return 0; }
-int SystemParametersInfo(unsigned int action, unsigned int param, unsigned int *value, unsigned int flags) { return 1; }
+
+/* SPI_GETSCREENSAVERACTIVE (16) reads the flag, SPI_SETSCREENSAVERACTIVE (17) sets it to param */
+static unsigned int screensaver_active = 1;
+
+int SystemParametersInfo(unsigned int action, unsigned int param, unsigned int *value, unsigned int flags)
+{
+	if (action == 16)
+		*value = screensaver_active;
+	else if (action == 17)
+		screensaver_active = param;
+	return 1;
+}
 
 static Display *open_display(void)
 {
