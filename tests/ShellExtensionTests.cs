@@ -56,6 +56,8 @@ namespace FFPlayer.Tests
 			IntPtr text = Marshal.AllocHGlobal(200);
 			menu.GetCommandString(1, (uint)GCS.VERBW, 0, text, 200);
 			Assert.Equal("Play as next in FF Player", Marshal.PtrToStringUni(text));
+			menu.GetCommandString(1, (uint)GCS.VERBA, 0, text, 200);
+			Assert.Equal("Play as next in FF Player", Marshal.PtrToStringAnsi(text));
 			menu.GetCommandString(2, (uint)GCS.HELPTEXTW, 0, text, 200);
 			Assert.Equal("Adds the files to the end of the playlist", Marshal.PtrToStringUni(text));
 			INVOKECOMMANDINFO info = new INVOKECOMMANDINFO();
@@ -70,8 +72,12 @@ namespace FFPlayer.Tests
 		public void DropWithCtrlAddsTheDroppedFiles()
 		{
 			Extension ext = new Extension();
-			uint effect = (uint)DROPEFFECT.COPY;
-			Assert.Equal(0, ext.Drop(new HDropData("/m/a.wav", "/m/b.avi"), 8, 0, ref effect));
+			HDropData data = new HDropData("/m/a.wav", "/m/b.avi");
+			uint effect;
+			ext.DragEnter(data, 8, 0, out effect);
+			ext.DragOver(8, 0, out effect);
+			Assert.Equal((uint)DROPEFFECT.COPY, effect);
+			Assert.Equal(0, ext.Drop(data, 8, 0, ref effect));
 			Assert.True(ext.Done.WaitOne(5000));
 			Assert.Equal(new[] { "/m/a.wav", "/m/b.avi" }, ext.Dropped);
 			Assert.True(ext.Ctrl && !ext.Shift);

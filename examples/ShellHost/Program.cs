@@ -74,8 +74,13 @@ namespace ShellHost
 
 			if (args[0]=="drop")
 			{
-				uint effect=(uint)DROPEFFECT.COPY;
-				((IDropTarget)extension).Drop(data, keys, 0, ref effect);
+				// As Explorer: the drop happens only where the target offered an effect while dragging.
+				IDropTarget target=(IDropTarget)extension;
+				uint effect;
+				target.DragEnter(data, keys, 0, out effect);
+				target.DragOver(keys, 0, out effect);
+				if (effect!=(uint)DROPEFFECT.NONE)
+					target.Drop(data, keys, 0, ref effect);
 			}
 			else
 			{

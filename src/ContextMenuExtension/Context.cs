@@ -237,7 +237,7 @@ namespace ContextMenuExtension
 					OnQueryContextMenu();
 
 					//Insert the menuItem
-					int lastCommand=CreateMenuItems(hMenu,0, idCmdFirst);
+					int lastCommand=CreateMenuItems(hMenu,iMenu, idCmdFirst);
 
 					//Return an HRESULT value with the severity set to SEVERITY_SUCCESS. 
 					//Set the code value to the offset of the largest command identifier that was assigned, plus one. 
@@ -393,7 +393,7 @@ namespace ContextMenuExtension
 		/// <returns></returns>
 		public int DragOver(int grfKeyState, Int64 pt, out UInt32 pdwEffect)
 		{
-			pdwEffect=(uint)DROPEFFECT.NONE;
+			pdwEffect=(uint)DROPEFFECT.COPY;
 			return 0;
 		}
 
@@ -540,14 +540,15 @@ namespace ContextMenuExtension
 			}
 			else
 			{				
-				// A terminator is added only when text is cut. For maxSize 5 and an 8-character
-				// text, 4 characters plus '\0' remain.
+				// ANSI bytes, always ending in '\0'. For maxSize 5 and an 8-character text, 4
+				// characters plus '\0' remain.
 				if (text.Length>maxSize-1)
 				{
 					text=text.Substring(0,maxSize-1);
-					text+='\0';
 				}
-				Marshal.Copy(text.ToCharArray(),0,comString,text.Length);
+				text+='\0';
+				byte[] strA=System.Text.Encoding.Default.GetBytes(text);
+				Marshal.Copy(strA,0,comString,strA.Length);
 			}
 		} // End:ContextMenuWrapper::FillCommandString
 		#endregion Helper Functions
