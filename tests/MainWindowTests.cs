@@ -48,6 +48,24 @@ namespace FFPlayer.Tests
 			Assert.Equal(2, Playlist.ListView.Items.Count);
 		}
 
+		[Fact]
+		public void MenuItemsRenderWithASkinLackingOverAndPushedImages()
+		{
+			SkinScheme scheme = new SkinScheme();
+			scheme.MenuBorder = new Pen(Color.Gray);
+			SkinRenderer renderer = new SkinRenderer();
+			renderer.Skin = new Skin { Scheme = scheme };
+			ToolStripMenuItem item = new ToolStripMenuItem("Rounded") { Checked = true };
+			new ContextMenuStrip().Items.Add(item);
+			item.Select();
+			using (Bitmap bitmap = new Bitmap(100, 24))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				renderer.DrawItemText(new ToolStripItemTextRenderEventArgs(g, item, item.Text, new Rectangle(26, 0, 74, 24), Color.Black, item.Font, TextFormatFlags.Default));
+				renderer.DrawItemCheck(new ToolStripItemImageRenderEventArgs(g, item, new Rectangle(2, 0, 22, 22)));
+			}
+		}
+
 		static IEnumerable<ToolStrip> ToolStrips(Control parent)
 		{
 			foreach (Control c in parent.Controls)

@@ -146,8 +146,11 @@ namespace FFMediaPlayer
 
                 // The measurement uses the same font family, size and weight that TextSize and
                 // TextBold apply to the time string, and it needs a window handle.
-                this.messageMeasure = Graphics.FromHwnd(this.Handle).MeasureString(
-                    this.message, new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular));
+                using (Graphics g = Graphics.FromHwnd(this.Handle))
+                using (Font font = new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular))
+                {
+                    this.messageMeasure = g.MeasureString(this.message, font);
+                }
 
                 // An empty message stops the fade at once, so MessageString and MessageAlpha
                 // return empty and 0.
@@ -230,8 +233,11 @@ namespace FFMediaPlayer
 
                 // The time string's size is measured again whenever the font changes. Changing
                 // Position or Duration alone does not update it.
-                this.timeStringMeasure = Graphics.FromHwnd(this.Handle).MeasureString(
-                     this.TimeString, new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular));
+                using (Graphics g = Graphics.FromHwnd(this.Handle))
+                using (Font font = new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular))
+                {
+                    this.timeStringMeasure = g.MeasureString(this.TimeString, font);
+                }
             }
         }
 
@@ -244,8 +250,11 @@ namespace FFMediaPlayer
             set
             {
                 bold = value;
-                this.timeStringMeasure = Graphics.FromHwnd(this.Handle).MeasureString(
-                     this.TimeString, new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular));
+                using (Graphics g = Graphics.FromHwnd(this.Handle))
+                using (Font font = new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular))
+                {
+                    this.timeStringMeasure = g.MeasureString(this.TimeString, font);
+                }
             }
         }
 
@@ -339,6 +348,8 @@ namespace FFMediaPlayer
             // dimension; the previous image is kept.
             if (this.Width > 0 && this.Height > 0)
             {
+                if (this.image != null)
+                    this.image.Dispose();
                 this.image = new Bitmap(this.Width, this.Height);
             }
 

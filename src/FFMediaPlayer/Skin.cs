@@ -16,14 +16,18 @@ namespace FFMediaPlayer
             string path = Path.Combine(Settings.GetInstallPath(), @"Skins\" + skinName);
 
             //read the skin description
-            Stream stream = File.OpenRead(Path.Combine(path, @"skin.xml"));
             XmlSerializer s = new XmlSerializer(typeof(Skin));
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             // DTDs are refused and external resolution is off, so skin.xml cannot pull in other
             // files or entities.
             readerSettings.DtdProcessing = DtdProcessing.Prohibit;
             readerSettings.XmlResolver = null;
-            Skin skin = (Skin)s.Deserialize(XmlReader.Create(stream, readerSettings));
+            Skin skin;
+            using (Stream stream = File.OpenRead(Path.Combine(path, @"skin.xml")))
+            using (XmlReader reader = XmlReader.Create(stream, readerSettings))
+            {
+                skin = (Skin)s.Deserialize(reader);
+            }
             // Name is not serialized, so it is filled from the folder name after reading.
             skin.Name = skinName;
 

@@ -48,6 +48,7 @@ namespace FFMediaPlayer
                 // filled. A partial repaint therefore continues the same gradient instead of
                 // restarting it.
                 e.Graphics.FillRectangle(backBrush, e.AffectedBounds);
+                backBrush.Dispose();
             }
             else
             {
@@ -56,6 +57,7 @@ namespace FFMediaPlayer
                 // A vertical strip turns the gradient a quarter turn, so a skin angle of 90
                 // becomes 0.
                 e.Graphics.FillRectangle(backBrush, e.AffectedBounds);
+                backBrush.Dispose();
             }
         }
 
@@ -91,12 +93,16 @@ namespace FFMediaPlayer
                 // draw text in appropriate colors with selected background button overlay
                 e.TextColor = this.Skin.TextSelected;
                 // The overlay goes in the image margin square, inset 2 pixels. With ButtonSize 24
-                // it is 22 x 22 at x 2.
-                e.Graphics.DrawImage(this.Skin.BtnOverImage, 2, 0, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 2);
+                // it is 22 x 22 at x 2. A skin without an over image leaves the square as it is.
+                if (this.Skin.BtnOverImage != null)
+                {
+                    e.Graphics.DrawImage(this.Skin.BtnOverImage, 2, 0, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 2);
+                }
+
                 // The border starts just past the margin square at ButtonSize + 2 and reaches the
-                // right edge of the item. The height is reduced by one to keep the bottom edge
-                // inside.
-                e.Graphics.DrawRectangle(this.Skin.MenuBorder, new Rectangle(this.Skin.ButtonSize + 2, 0, e.Item.Width - (this.Skin.ButtonSize + 2), e.Item.Height - 1));
+                // right edge of the item. The width and height are reduced by one to keep the
+                // right and bottom edges inside.
+                e.Graphics.DrawRectangle(this.Skin.MenuBorder, new Rectangle(this.Skin.ButtonSize + 2, 0, e.Item.Width - (this.Skin.ButtonSize + 2) - 1, e.Item.Height - 1));
             }
             else if (!e.Item.Enabled)
             {
@@ -136,7 +142,19 @@ namespace FFMediaPlayer
         {
             // The check mark is replaced by the pushed image in the same margin square as the
             // selected overlay, so the two line up.
-            e.Graphics.DrawImage(this.Skin.BtnPushedImage, 2, 0, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 2);
+            if (this.Skin.BtnPushedImage != null)
+            {
+                e.Graphics.DrawImage(this.Skin.BtnPushedImage, 2, 0, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 2);
+            }
+            else
+            {
+                // otherwise draw the pushed edges of a button without a pushed image (see
+                // OnRenderButtonBackground) around the same margin square
+                e.Graphics.DrawLine(Pens.Black, 3, 1, 3, this.Skin.ButtonSize - 5);
+                e.Graphics.DrawLine(Pens.Black, 3, 1, this.Skin.ButtonSize - 3, 1);
+                e.Graphics.DrawLine(Pens.LightGray, this.Skin.ButtonSize - 2, 2, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 5);
+                e.Graphics.DrawLine(Pens.LightGray, 4, this.Skin.ButtonSize - 5, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 5);
+            }
         }
 
         /// <summary>
@@ -153,6 +171,7 @@ namespace FFMediaPlayer
 
             // use the Gradient Brush (backBrush) to fill in the rectangle delineated by backgroundRectangle
            e.Graphics.FillRectangle(backBrush, backgroundRectangle);
+           backBrush.Dispose();
         }
 
         /// <summary>
@@ -167,8 +186,8 @@ namespace FFMediaPlayer
                 // if Skin contains an image for the Btn splitter (a divider object for toolstrip) img
                 if (this.Skin.BtnSplitterImage != null)
                 {
-                    // Define a rectangle equal to size of Button Splitter image width applied to toolstrip item dividing element
-                    Rectangle rectDst = new Rectangle(e.Item.Width / this.Skin.BtnSplitterImage.Width, 1, this.Skin.BtnSplitterImage.Width, e.Item.Height - 2);
+                    // Define a rectangle of the Button Splitter image width, centred in the toolstrip item dividing element
+                    Rectangle rectDst = new Rectangle((e.Item.Width - this.Skin.BtnSplitterImage.Width) / 2, 1, this.Skin.BtnSplitterImage.Width, e.Item.Height - 2);
 
                     // draw the splitter img in the defined rectangle
                     e.Graphics.DrawImage(this.Skin.BtnSplitterImage, rectDst);
@@ -179,7 +198,7 @@ namespace FFMediaPlayer
                     Point startt = new Point(e.Item.Width / 2, 0);
                     // The fallback line is centred; for an item 6 pixels wide it is drawn at x 3.
                     Point end = new Point(e.Item.Width / 2, e.Item.Height);
-                    e.Graphics.DrawLine(new Pen(Color.Gray), startt, end);
+                    e.Graphics.DrawLine(Pens.Gray, startt, end);
                 }
             }
             else
@@ -189,7 +208,7 @@ namespace FFMediaPlayer
                 // The horizontal separator starts past the image margin and stops 4 pixels short
                 // of the right edge.
                 Point end = new Point(e.Item.Width - 4, e.Item.Height / 2);
-                e.Graphics.DrawLine(new Pen(Color.Gray), start, end);
+                e.Graphics.DrawLine(Pens.Gray, start, end);
             }
         }
 
@@ -230,16 +249,16 @@ namespace FFMediaPlayer
                 {
                     // otherwise, if a pushed button img is not specified by the skin,
                     // draw a black line down the left side
-                    e.Graphics.DrawLine(new Pen(Color.Black), 1, 1, 1, e.Item.Height - 3);
+                    e.Graphics.DrawLine(Pens.Black, 1, 1, 1, e.Item.Height - 3);
 
                     // draw a black line along the top
-                    e.Graphics.DrawLine(new Pen(Color.Black), 1, 1, e.Item.Width - 3, 1);
+                    e.Graphics.DrawLine(Pens.Black, 1, 1, e.Item.Width - 3, 1);
 
                     // draw a light gray line down the right side
-                    e.Graphics.DrawLine(new Pen(Color.LightGray), e.Item.Width - 2, 2, e.Item.Width - 2, e.Item.Height - 3);
+                    e.Graphics.DrawLine(Pens.LightGray, e.Item.Width - 2, 2, e.Item.Width - 2, e.Item.Height - 3);
 
                     // draw a light gray line along the bottom that completes the rectangle.
-                    e.Graphics.DrawLine(new Pen(Color.LightGray), 2, e.Item.Height - 3, e.Item.Width - 2, e.Item.Height - 3);
+                    e.Graphics.DrawLine(Pens.LightGray, 2, e.Item.Height - 3, e.Item.Width - 2, e.Item.Height - 3);
                 }
             }
         }
@@ -284,7 +303,7 @@ namespace FFMediaPlayer
             // drawn.
             if (e.Item.Pressed)
             {
-                if (this.Skin.DropdownPushedImage != null)
+                if (this.Skin.DropPushImage != null)
                 {
                     e.Graphics.DrawImage(this.Skin.DropPushImage, new Rectangle(1, 0, e.Item.Width, e.Item.Height));
                 }
@@ -297,7 +316,7 @@ namespace FFMediaPlayer
             }
             else if (e.Item.Selected)
             {
-                if (this.Skin.DropdownOverImage != null)
+                if (this.Skin.DropOverImage != null)
                 {
                     e.Graphics.DrawImage(this.Skin.DropOverImage, new Rectangle(1, 0, e.Item.Width, e.Item.Height));
                 }
@@ -330,12 +349,18 @@ namespace FFMediaPlayer
             {
                 // Both parts use a brush sized to the whole bar, so the gradient is continuous
                 // across the boundary between them.
-                e.Graphics.FillRectangle(new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressBackMarquee1, this.Skin.ProgressBackMarquee2, (float)70), rect);
+                using (Brush backBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressBackMarquee1, this.Skin.ProgressBackMarquee2, (float)70))
+                {
+                    e.Graphics.FillRectangle(backBrush, rect);
+                }
             }
 
             if (rectangle.Width > 0)
             {
-                e.Graphics.FillRectangle(new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressFrontMarquee1, this.Skin.ProgressFrontMarquee2, (float)70), rectangle);
+                using (Brush frontBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressFrontMarquee1, this.Skin.ProgressFrontMarquee2, (float)70))
+                {
+                    e.Graphics.FillRectangle(frontBrush, rectangle);
+                }
             }
         }
 
@@ -396,7 +421,10 @@ namespace FFMediaPlayer
                     if (rect.Width > 0)
                     {
                         // fill it with the background gradient
-                        aGraphic.FillRectangle(new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressBackMarquee1, this.Skin.ProgressBackMarquee2, LinearGradientMode.Horizontal), rect);
+                        using (Brush backBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressBackMarquee1, this.Skin.ProgressBackMarquee2, LinearGradientMode.Horizontal))
+                        {
+                            aGraphic.FillRectangle(backBrush, rect);
+                        }
                     }
 
                     // turn on anti-aliasing for the played part and the text
@@ -410,22 +438,30 @@ namespace FFMediaPlayer
                     if ((double)num1 > 0.1)
                     {
                         // fill it with the foreground gradient
-                        aGraphic.FillRectangle(new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressFrontMarquee1, this.Skin.ProgressFrontMarquee2, LinearGradientMode.Horizontal), rectangle);
+                        using (Brush frontBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressFrontMarquee1, this.Skin.ProgressFrontMarquee2, LinearGradientMode.Horizontal))
+                        {
+                            aGraphic.FillRectangle(frontBrush, rectangle);
+                        }
                     }
 
                     // draw the time text at the right end of the bar
-                    aGraphic.DrawString(bar.TimeString, new Font("Arial", (float)bar.TextSize, FontStyle.Bold),
+                    Font font = new Font("Arial", (float)bar.TextSize, FontStyle.Bold);
+                    aGraphic.DrawString(bar.TimeString, font,
                         Brushes.Black, bar.Width - (1f + bar.TimeStringMeasure.Width), (bar.Height - (0.95f * bar.TimeStringMeasure.Height)) / 2f);
 
                     // if there is a message to show
                     if (!string.IsNullOrEmpty(bar.MessageString))
                     {
                         // draw the message at the left end of the bar with its current transparency
-                        aGraphic.DrawString(bar.MessageString,
-                            new Font("Arial", (float)bar.TextSize, FontStyle.Bold),
-                            new SolidBrush(Color.FromArgb((int)(255.0 * bar.MessageAlpha), 0, 0, 0)),
-                            3f, (bar.Height - (0.95f * bar.MessageMeasure.Height)) / 2f);
+                        using (Brush messageBrush = new SolidBrush(Color.FromArgb((int)(255.0 * bar.MessageAlpha), 0, 0, 0)))
+                        {
+                            aGraphic.DrawString(bar.MessageString, font, messageBrush,
+                                3f, (bar.Height - (0.95f * bar.MessageMeasure.Height)) / 2f);
+                        }
                     }
+
+                    font.Dispose();
+                    aGraphic.Dispose();
 
                     // Everything above is drawn into bar.Image first, and only this single copy
                     // reaches the screen, so a partly drawn bar is never shown.
