@@ -66,6 +66,56 @@ namespace FFPlayer.Tests
 			}
 		}
 
+		[Fact]
+		public void PlaylistFollowsThePlayingTrackWhenRowsMoveComeOrGo()
+		{
+			string dir = MakeDir();
+			string a = Path.Combine(dir, "a.wav");
+			Playlist.ListView = new ListView();
+			Playlist p = new Playlist();
+			p.Add(new[] { a, Path.Combine(dir, "sub", "b.wav"), a });
+			PlaylistItem playing = p.Items[1];
+			p.CurrentIndex = 1;
+			p.MoveItem(1, 3);
+			Assert.Same(playing, p.CurrentFile);
+			p.MoveItem(0, 3);
+			Assert.Same(playing, p.CurrentFile);
+			p.Insert(new[] { a }, 0);
+			Assert.Same(playing, p.CurrentFile);
+			p.CurrentIndex = 3;
+			p.RemoveAt(3);
+			Assert.Same(p.Items[2], p.CurrentFile);
+		}
+
+		[Fact]
+		public void PlaylistSkipsBlankM3uLinesAndShufflesInsertedTracksOnce()
+		{
+			string dir = MakeDir();
+			string a = Path.Combine(dir, "a.wav"), list = Path.Combine(dir, "abs.m3u");
+			File.WriteAllLines(list, new[] { a, "", a, "" });
+			Playlist.ListView = new ListView();
+			Playlist p = new Playlist();
+			p.Add(new[] { list });
+			Assert.Equal(2, p.Length);
+			Settings.Shuffle = true;
+			try
+			{
+				p.Insert(new[] { a }, 1);
+				List<int> played = new List<int>();
+				for (int i = 0; i < 3; i++)
+				{
+					p.GetNext();
+					played.Add(p.CurrentIndex);
+				}
+				played.Sort();
+				Assert.Equal(new[] { 0, 1, 2 }, played);
+			}
+			finally
+			{
+				Settings.Shuffle = false;
+			}
+		}
+
 		static IEnumerable<ToolStrip> ToolStrips(Control parent)
 		{
 			foreach (Control c in parent.Controls)

@@ -194,7 +194,7 @@ namespace FFMediaPlayer
                     // When the pool is used up, it is refilled with every position.
                     if (indices.Count == 0)
                         ShuffleNow();
-                    int r = rand.Next(indices.Count - 1);
+                    int r = rand.Next(indices.Count);
                     CurrentIndex = indices[r];
                     indices.RemoveAt(r);
                 }
@@ -229,7 +229,7 @@ namespace FFMediaPlayer
                 {
                     if (indices.Count == 0)
                         ShuffleNow();
-                    int r = rand.Next(indices.Count - 1);
+                    int r = rand.Next(indices.Count);
                     CurrentIndex = indices[r];
                     indices.RemoveAt(r);
                 }
@@ -274,6 +274,7 @@ namespace FFMediaPlayer
             if (srcIndex < destIndex)
                 destIndex--;
 
+            PlaylistItem current = CurrentFile;
             PlaylistItem file = list[srcIndex];
 
             list.RemoveAt(srcIndex);
@@ -281,6 +282,9 @@ namespace FFMediaPlayer
 
             ListView.Items.RemoveAt(srcIndex);
             ListView.Items.Insert(destIndex, file);
+
+            // The playing item may have moved, or moved past, so CurrentIndex follows it.
+            CurrentIndex = list.IndexOf(current);
         }
 
         public void MoveItems(ArrayList srcIndices, int destIndex)
@@ -322,7 +326,8 @@ namespace FFMediaPlayer
         {
             list.RemoveAt(index);
             ListView.Items.RemoveAt(index);
-            if (index < CurrentIndex)
+            // Removing the playing entry at the end moves CurrentIndex back onto the new last one.
+            if (index < CurrentIndex || CurrentIndex >= Length)
             {
                 CurrentIndex--;
                 // Keeps CurrentIndex from going negative while it follows the removed entries.
@@ -343,7 +348,7 @@ namespace FFMediaPlayer
             {
                 list.RemoveAt(index);
                 ListView.Items.RemoveAt(index);
-                if (index < CurrentIndex)
+                if (index < CurrentIndex || CurrentIndex >= Length)
                 {
                     CurrentIndex--;
                     if (CurrentIndex < 0)
@@ -391,8 +396,9 @@ namespace FFMediaPlayer
                 formatter.Serialize(stream, list);
                 stream.Close();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                MessageBox.Show(e.ToString());
             }
             finally
             {
@@ -535,14 +541,15 @@ namespace FFMediaPlayer
                 string line = reader.ReadLine();
                 // The first line decides the mode. Either every line is a full path, or every line
                 // is relative to the playlist's folder. If the first line exists as neither,
-                // nothing is inserted.
+                // nothing is inserted. Blank lines are skipped.
                 if (line != null && File.Exists(line))
                 {
                     while (line != null)
                     {
                         // Offsetting by the count already inserted keeps the tracks in file order.
                         // Nested playlists add their own count.
-                        inserted += Insert(new FileInfo(line), destIndex + inserted);
+                        if (line.Trim().Length > 0)
+                            inserted += Insert(new FileInfo(line), destIndex + inserted);
                         line = reader.ReadLine();
                     }
                 }
@@ -550,7 +557,8 @@ namespace FFMediaPlayer
                 {
                     while (line != null)
                     {
-                        inserted += Insert(new FileInfo(dir + line), destIndex + inserted);
+                        if (line.Trim().Length > 0)
+                            inserted += Insert(new FileInfo(dir + line), destIndex + inserted);
                         line = reader.ReadLine();
                     }
                 }
@@ -586,8 +594,13 @@ namespace FFMediaPlayer
 
         void InsertAt(PlaylistItem file, int index)
         {
-            // The item's position joins the shuffle pool. Positions already in the pool at or
-            // after index are not shifted.
+            // Positions already in the pool at or after index, and the playing entry's, shift down
+            // by one; then the item's position joins the shuffle pool.
+            for (int i = 0; i < indices.Count; i++)
+                if (indices[i] >= index)
+                    indices[i]++;
+            if (index <= CurrentIndex && CurrentIndex < Length)
+                CurrentIndex++;
             indices.Insert(rand.Next(indices.Count), index);
             list.Insert(index, file);
 
@@ -605,6 +618,7 @@ namespace FFMediaPlayer
             if (key != null)
             {
                 string type = key.GetValue("PerceivedType") as string;
+                key.Close();
                 if (type != null)
                 {
                     switch (type)

@@ -57,8 +57,8 @@ namespace FFMediaPlayer
         public PlaylistItem(string url, FileType type)
         {
             Url = url;
-            // Unlike the file constructor, Text is not set here, so the row shows no caption.
             this.Name = url;
+            this.Text = url;
             Type = type;
             ToolTipText = Url;
         }
