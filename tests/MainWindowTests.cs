@@ -4,8 +4,10 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using FFMediaPlayer;
+using Microsoft.Win32;
 using Xunit;
 
 namespace FFPlayer.Tests
@@ -155,6 +157,62 @@ namespace FFPlayer.Tests
 			finally
 			{
 				player.MainForm.Hide();
+				player.MediaRemote.Unregister();
+			}
+		}
+
+		[Fact]
+		public void AudioFileOpensWithUnknownFilesOffAndWinampQueryGivesPositionAndLength()
+		{
+			string file = Path.Combine(MakeDir(), "d.wav");
+			using (BinaryWriter w = new BinaryWriter(File.Create(file)))
+			{
+				// 1 s of 8 kHz 8-bit mono
+				w.Write(Encoding.ASCII.GetBytes("RIFF\x64\x1f\0\0WAVEfmt \x10\0\0\0\x01\0\x01\0\x40\x1f\0\0\x40\x1f\0\0\x01\0\x08\0data\x40\x1f\0\0"));
+				w.Write(new byte[8000]);
+			}
+			using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(".wav"))
+				key.SetValue("PerceivedType", "audio");
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			try
+			{
+				Settings.OpenUnknownFiles = false;
+				player.OpenFiles(new[] { file });
+				Assert.Equal(CorePlayer.MediaStatus.Playing, player.Status);
+
+				player.Pause();
+				player.CurrentPosition = 5000000;
+				Message position = Message.Create(player.MainForm.Handle, 0x400, IntPtr.Zero, (IntPtr)105);
+				Message length = Message.Create(player.MainForm.Handle, 0x400, (IntPtr)1, (IntPtr)105);
+				player.HandleMessage(ref position);
+				player.HandleMessage(ref length);
+				Assert.Equal(500, position.Result.ToInt32());
+				Assert.Equal(1, length.Result.ToInt32());
+			}
+			finally
+			{
+				Settings.OpenUnknownFiles = true;
+				player.MediaRemote.Unregister();
+			}
+		}
+
+		[Fact]
+		public void PlaylistOfMissingFilesWithLoopGivesUpAfterEachFailedOnce()
+		{
+			string dir = MakeDir();
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			try
+			{
+				Settings.PlaylistLoop = true;
+				Settings.IgnoreErrors = true;
+				player.ClearFiles();
+				player.AddFiles(new[] { Path.Combine(dir, "a.wav"), Path.Combine(dir, "sub") });
+				Directory.Delete(dir, true);
+				Assert.False(player.OpenFile(player.Playlist.CurrentFile));
+				Assert.Equal(2, player.Playlist.Length);
+			}
+			finally
+			{
 				player.MediaRemote.Unregister();
 			}
 		}

@@ -35,5 +35,24 @@ namespace FFPlayer.Tests
 				player.MediaRemote.Unregister();
 			}
 		}
+
+		[Fact]
+		public void RemoteSwitchAloneIsNoFileAndBringsBackTheRememberedPlaylist()
+		{
+			string file = Path.GetTempFileName();
+			Playlist.ListView = new ListView();
+			Playlist saved = new Playlist();
+			saved.Add(new[] { file, file });
+			saved.Save();
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new[] { "/remote" });
+			try
+			{
+				Assert.Equal(2, player.Playlist.Length);
+			}
+			finally
+			{
+				player.MediaRemote.Unregister();
+			}
+		}
 	}
 }

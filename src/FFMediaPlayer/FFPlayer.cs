@@ -92,9 +92,13 @@ namespace FFMediaPlayer
 			try
 			{
 				InitializePlayer();
+				// Filled before anything is opened: IsValidExtension reads this array when a failed
+				// open moves on through the file's folder.
+				validExtensions = GetValidExtensions();
 				Application.DoEvents();
 
-				if (args != null && args.Length > 0)
+				// "/remote" alone is the shell extension's start switch, not a file to open.
+				if (args != null && args.Length > 0 && !(args.Length == 1 && args[0] == "/remote"))
 				{
 					playlist.Add(args);
 					if (playlist.Length > 0)
@@ -136,9 +140,6 @@ namespace FFMediaPlayer
 				mainForm.UpdateMenu();
 				mainForm.UpdateTitle();
 				mainForm.UpdateProgressbar();
-				// Filled last, after the player is set up. IsValidExtension reads this array when
-				// browsing a folder.
-				validExtensions = GetValidExtensions();
             }
 			catch (Exception e)
 			{
@@ -573,7 +574,7 @@ namespace FFMediaPlayer
                 if (file != null)
                 {
                     if (file.Type == FileType.Video
-                        || file.Type == FileType.Unknown
+                        || file.Type == FileType.Audio
                         || Settings.OpenUnknownFiles == true)
                     {
                         mainForm.SetLoading(file.File.Name);
@@ -626,16 +627,24 @@ namespace FFMediaPlayer
                     MessageBox.Show(e.ToString());
                 }
                 // A file that is missing or rejected is treated as finished, so playback moves on
-                // the same way it does at the end of a file.
-                if (this.playlist.Length >= 1)
+                // the same way it does at the end of a file, until the run of failures comes back
+                // to the file it started with.
+                if (this.playlist.Length >= 1 && file.File.FullName != firstFailedFile)
                 {
+                    if (firstFailedFile == null)
+                    {
+                        firstFailedFile = file.File.FullName;
+                    }
                     OnFileEnd();
                 }
+                firstFailedFile = null;
                 this.mainForm.UpdateTitle();
                 return false;
             }
             return true;
         }
+
+        private string firstFailedFile;
 
         private string[] ShowFileDialog(bool addFiles)
         {
@@ -710,12 +719,12 @@ namespace FFMediaPlayer
                 IntPtr wparam = m.LParam;
                 if (wparam.ToInt32() == WA_TIME)
                 {
-                    if (m.WParam.ToInt32() == 1)
+                    if (m.WParam.ToInt32() == 0)
                     {
-                        // Positions are in 100 ns units, so dividing by 10,000,000 gives whole
-                        // seconds. WParam 1 returns the current position and any other value
-                        // returns the duration.
-                        m.Result = new IntPtr(videoPlayer.CurrentPosition / 10000000);
+                        // Positions are in 100 ns units: dividing by 10,000 gives milliseconds,
+                        // by 10,000,000 whole seconds. WParam 0 returns the current position in
+                        // ms and any other value returns the length in seconds.
+                        m.Result = new IntPtr(videoPlayer.CurrentPosition / 10000);
                     }
                     else
                     {
@@ -1130,13 +1139,13 @@ namespace FFMediaPlayer
 		}
         public void SpeedDec()
 		{
-			if (this.videoPlayer.Speed > 3)
+			// Steps back by the step SpeedInc took to reach this speed: 1 above 4, 0.25 above 1,
+			// else 0.1. Below 0.2 nothing changes.
+			if (this.videoPlayer.Speed > 4)
 			{
 				this.videoPlayer.Speed -= 1;
 			}
-			// This is not chained to the check above. From 4.0 the speed drops by 1 and then by
-			// 0.25, giving 2.75. Below 0.2 nothing changes.
-			if (this.videoPlayer.Speed > 1)
+			else if (this.videoPlayer.Speed > 1)
 			{
 				this.videoPlayer.Speed -= 0.25;
 			}
@@ -1591,6 +1600,7 @@ namespace FFMediaPlayer
 				p.StartInfo = si;
 				p.Start();
 				processID = p.Id;
+				p.Dispose();
 				started = true;
 			}
 			MediaRemote rem = FFMediaPlayer.MediaRemote.WaitGetMediaRemote(processID, started ? 30 : 5);
