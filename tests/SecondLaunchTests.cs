@@ -54,5 +54,37 @@ namespace FFPlayer.Tests
 				player.MediaRemote.Unregister();
 			}
 		}
+
+		[Fact]
+		public void PlayerStartedAfterALookupIsReachable()
+		{
+			int id = Process.GetCurrentProcess().Id;
+			// As a start that found no answering player: its lookup registered a client channel.
+			Assert.Null(MediaRemote.GetMediaRemote(id));
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			try
+			{
+				Assert.NotNull(MediaRemote.WaitGetMediaRemote(id, 5));
+			}
+			finally
+			{
+				player.MediaRemote.Unregister();
+			}
+		}
+
+		[Fact]
+		public void RemoteIsNotReadyBeforeThePlayerHasItsMainForm()
+		{
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer();
+			MediaRemote.StartMediaRemote(player);
+			try
+			{
+				Assert.Null(MediaRemote.WaitGetMediaRemote(Process.GetCurrentProcess().Id, 1));
+			}
+			finally
+			{
+				player.MediaRemote.Unregister();
+			}
+		}
 	}
 }

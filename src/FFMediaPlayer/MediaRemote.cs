@@ -21,9 +21,10 @@ namespace FFMediaPlayer {
 
         private MediaRemote(FFPlayer mediaPlayer) {
             IpcName = "FFPlayerRemote." + System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
-            channel = ChannelServices.GetChannel("ipc");
-            // Reuse a channel already registered under the name "ipc"; only create and register
-            // one when none exists.
+            channel = ChannelServices.GetChannel(IpcName);
+            // The server channel is registered under its port name, apart from the portless
+            // client channel "ipc" that GetMediaRemote may have registered; it is only created and
+            // registered when none exists yet.
             if(channel == null) {
                 channel = CreateChannel();
                 // Creation is retried for up to 5 seconds, forcing a collection and sleeping 20 ms
@@ -54,6 +55,7 @@ namespace FFMediaPlayer {
             try {
                 IDictionary properties = new Hashtable();
                 properties["portName"] = IpcName;
+                properties["name"] = IpcName;
                 // Only one channel can hold this port name at a time.
                 properties["exclusiveAddressUse"] = true;
                 using(WindowsIdentity identity = WindowsIdentity.GetCurrent()) {
@@ -109,11 +111,12 @@ namespace FFMediaPlayer {
 
         private static MediaRemote TryGetRemoteObject(string name) {
             // GetObject only builds a proxy and does not contact the server, so Test is called to
-            // find out whether the remote process actually answers.
+            // find out whether the remote process actually answers and has its main form yet.
             MediaRemote result = (MediaRemote)Activator.GetObject(typeof(MediaRemote), name);
             if(result != null) {
                 try {
-                    result.Test();
+                    if(!result.Test())
+                        result = null;
                 }
                 catch(RemotingException) {
                     result = null;
