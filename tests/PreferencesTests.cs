@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using FFMediaPlayer;
+using Microsoft.Win32;
 using Xunit;
 
 namespace FFPlayer.Tests
@@ -64,6 +65,15 @@ namespace FFPlayer.Tests
 				// One remote object per process: the next player in this run publishes its own.
 				player.MediaRemote.Unregister();
 			}
+		}
+
+		[Fact]
+		public void RegisterGivesAudioExtensionsTheAudioType()
+		{
+			Settings.AudioExensions = ".wav";
+			Settings.RegisterExtensions();
+			using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(".wav"))
+				Assert.Equal("audio", key.GetValue("PerceivedType"));
 		}
 	}
 }

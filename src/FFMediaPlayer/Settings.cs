@@ -156,6 +156,7 @@ namespace FFMediaPlayer {
                 // which is why the loader parses those back from strings.
                 key.SetValue(field.Name, value);
             }
+            key.Close();
         }
 
         private static void SerializeFromRegistry(object obj, string path) {
@@ -211,6 +212,7 @@ namespace FFMediaPlayer {
                 } catch(Exception) {
                 }
             }
+            key.Close();
         }
 
         public static void RegisterExtensions() {
@@ -225,7 +227,7 @@ namespace FFMediaPlayer {
 
                 string[] extAudio = AudioExensions.Split(new string[] {";"}, StringSplitOptions.RemoveEmptyEntries );
                 foreach(string ext in extAudio)
-                    RegisterVideoExtension(ext, true);
+                    RegisterAudioExtension(ext, true);
 
                 // Tells Explorer that associations changed so icons and handlers refresh without a
                 // restart.
@@ -282,10 +284,12 @@ namespace FFMediaPlayer {
                         Registry.CurrentUser.DeleteSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + ext + @"\UserChoice");
                     } catch {
                     }
+                    explorerext.Close();
                 }
             }
             key.SetValue(String.Empty, RegName);
             key.SetValue("PerceivedType", "video");
+            key.Close();
         }
 
         /// <summary>
@@ -301,10 +305,12 @@ namespace FFMediaPlayer {
                 if( explorerext != null ) {
                     explorerext.DeleteValue("Application", false);
                     explorerext.DeleteValue("Progid", false);
+                    explorerext.Close();
                 }
             }
             key.SetValue(String.Empty, RegName);
             key.SetValue("PerceivedType", "audio");
+            key.Close();
         }
 
         public static void RegisterPlayer() {
@@ -357,12 +363,12 @@ namespace FFMediaPlayer {
             try {
                 RegistryKey key = Registry.LocalMachine;
                 RegistryKey skey = key.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Shell Extensions\Approved", true);
-                skey.DeleteValue(guid);
+                skey.DeleteValue(guid, false);
                 skey.Close();
+                key = Registry.ClassesRoot;
+                key.DeleteSubKey(@"Folder\shellex\ContextMenuHandlers\FF Player", false);
                 key = Registry.LocalMachine;
-                key.DeleteSubKey(@"Folder\shellex\ContextMenuHandlers\FF Player");
-                key = Registry.LocalMachine;
-                key.DeleteSubKey(RegKey, false);
+                key.DeleteSubKeyTree(RegKey, false);
             } catch(Exception) {
             }
         }
