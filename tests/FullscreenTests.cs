@@ -30,11 +30,13 @@ namespace FFPlayer.Tests
 
 			MoveAndWait(new Point(screen.Width / 2, screen.Bottom - 1));
 			Assert.True(controls.IsShown);
+			Assert.True(controls.IsVisible);
 			Assert.False(playlist.IsShown);
 			Assert.Equal(screen.Height - controls.Height, controls.Top);
 
 			MoveAndWait(new Point(screen.Right - 1, screen.Height / 2));
 			Assert.False(controls.IsShown);
+			Assert.False(controls.IsVisible);
 			Assert.True(playlist.IsShown);
 			Assert.Equal(screen.Width - playlist.Width, playlist.Left);
 			form.StopTimer();

@@ -216,5 +216,39 @@ namespace FFPlayer.Tests
 				player.MediaRemote.Unregister();
 			}
 		}
+
+		[Fact]
+		public void SlideShowStartsWithNoImages()
+		{
+			SlideShow.Initialize(new Panel());
+			SlideShow.Start();
+			SlideShow.Stop();
+		}
+
+		[Fact]
+		public void WheelZoomIsKeptWhenTheWindowIsSizedAgain()
+		{
+			Install.WriteInstallPath();
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			try
+			{
+				player.MainForm.Show();
+				player.OpenFiles(new[] { PlayerBaseTests.WriteAvi("vids") });
+				player.Pause();
+				Pointer("sleep 0");
+				int width = player.MainForm.Width;
+				Point video = player.MainForm.PointToScreen(new Point(width / 2, player.MainForm.Height / 3));
+				Pointer("mousemove " + video.X + " " + video.Y + " click 5");
+				Assert.True(player.MainForm.Width > width);
+				width = player.MainForm.Width;
+				player.MainForm.UpdateSize();
+				Assert.InRange(player.MainForm.Width, width - 4, width + 4);
+			}
+			finally
+			{
+				player.MainForm.Hide();
+				player.MediaRemote.Unregister();
+			}
+		}
 	}
 }

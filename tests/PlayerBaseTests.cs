@@ -28,7 +28,7 @@ namespace FFPlayer.Tests
 		}
 
 		/// <summary>A 1 s AVI header: 25 frames of 40 ms, 320x240, one strh per stream type given.</summary>
-		private static string WriteAvi(params string[] streams)
+		internal static string WriteAvi(params string[] streams)
 		{
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".avi");
 			using (BinaryWriter w = new BinaryWriter(File.Create(file)))

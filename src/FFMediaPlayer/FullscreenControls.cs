@@ -204,8 +204,8 @@ namespace FFMediaPlayer
             if (effect.IsFinished)
             {
                 timer.Stop();
-                // Cleared whenever a move ends, whichever direction it went.
-                visible = false;
+                // A finished move in leaves the controls shown; a finished move out hides them.
+                visible = show;
                 
                 return ;              
             }
@@ -216,7 +216,7 @@ namespace FFMediaPlayer
             if (effect.IsFinished)
             {
                 timer.Stop();
-                visible = false;
+                visible = show;
             }
         }
        

@@ -91,13 +91,13 @@ namespace FFMediaPlayer
                     Height -= pnlPlaylist.Height;
                 }
                 pnlPlaylist.Visible = Settings.PlaylistVisible;
-                // Removing and re-adding listView and splitPanel resets their order in
+                // Removing and re-adding listView and pnlSplitter resets their order in
                 // pnlPlaylist.Controls. Docked controls lay out in that order.
                 if (pnlPlaylist.Height == listView.Height) {
                     pnlPlaylist.Controls.Remove(listView);
-                    pnlPlaylist.Controls.Remove(splitPanel);
+                    pnlPlaylist.Controls.Remove(pnlSplitter);
                     pnlPlaylist.Controls.Add(listView);
-                    pnlPlaylist.Controls.Add(splitPanel);
+                    pnlPlaylist.Controls.Add(pnlSplitter);
                 }
                 this.pnlMain.ResumeLayout();
                 this.progressBar.Refresh();
@@ -1540,7 +1540,7 @@ namespace FFMediaPlayer
                 return;
             }
             mitAspectOriginal.Checked = false;
-            mitAspectOriginal.Checked = false;
+            mitAspectPixel.Checked = false;
             // Exact double comparison works because the menu handlers set these ratios from the
             // same expressions (4.0/3.0 and so on). A typed ratio that only rounds to one of them
             // stays unchecked.
@@ -1921,12 +1921,12 @@ namespace FFMediaPlayer
             progressBar.UpdateEffect(DateTime.Now);
             progressBar.Refresh();
             // While the seek bar shows an effect, the timer runs at RefreshRate instead of
-            // RefreshRateSeekbar.
+            // RefreshRateSeekbar, both in ticks per second.
             if (progressBar.HasEffect) {
-                this.timer.Interval = Settings.RefreshRate;
+                this.timer.Interval = 1000 / Settings.RefreshRate;
             }
             else {
-                this.timer.Interval = Settings.RefreshRateSeekbar;
+                this.timer.Interval = 1000 / Settings.RefreshRateSeekbar;
             }
         }
 
@@ -2727,7 +2727,8 @@ namespace FFMediaPlayer
                     // smallest wheel zoom.
                     if (zoom >= 125) {
                         SetZoom(zoom / 1000.0);
-                        mitZoomCombo.Text = zoom.ToString() + "  %";
+                        // The combo shows whole percent: 1125 thousandths show as "112  %".
+                        mitZoomCombo.Text = (zoom / 10).ToString() + "  %";
                         mitZoom50.Checked = false;
                         mitZoom100.Checked = false;
                         mitZoom200.Checked = false;

@@ -84,6 +84,10 @@ namespace FFMediaPlayer
 			Shuffle();			
 			
 			//disable painting at force
+			if (SrcBackImage != null)
+			{
+				SrcBackImage.Dispose();
+			}
 			SrcBackImage = new Bitmap(Panel.Width, Panel.Height, PixelFormat.Format24bppRgb);
 			BackImage = SrcBackImage;
 					
@@ -127,9 +131,11 @@ namespace FFMediaPlayer
 				Painting = true;
 				lock(Panel)
 				{
-					// This lowers the calling thread's priority and never restores it.
-					Thread.CurrentThread.Priority = ThreadPriority.Lowest;;
+					// The calling thread's priority is lowered for the repaint only.
+					ThreadPriority backup = Thread.CurrentThread.Priority;
+					Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 					Panel.Refresh();
+					Thread.CurrentThread.Priority = backup;
 					Painting = false;	
 				}
 			}
@@ -150,14 +156,18 @@ namespace FFMediaPlayer
 		
 		private static Image GetNextImage()
 		{	
-			CurrentIndex++;
+			// An empty list has no next image.
+			if (ImageList.Count == 0)
+			{
+				return null;
+			}
 			
 			if (CurrentIndex >= ImageList.Count)
 			{
 				Shuffle();
 			}
 			
-			string url = ImageList[CurrentIndex]as String;
+			string url = ImageList[CurrentIndex++]as String;
 			Image image = null;
 			try
 			{
@@ -167,7 +177,7 @@ namespace FFMediaPlayer
 				}
 				else
 				{							
-					image = null; 
+					image = Image.FromFile(url);
 				}
 			}
 			catch
@@ -179,7 +189,7 @@ namespace FFMediaPlayer
 			{
 				// Unloadable entries are removed and the index steps back so the next call retries
 				// the same slot.
-				ImageList.RemoveAt(CurrentIndex--);
+				ImageList.RemoveAt(--CurrentIndex);
 				
 				if (CurrentIndex <= 0)
 				{
