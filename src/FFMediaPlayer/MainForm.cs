@@ -1266,6 +1266,7 @@ namespace FFMediaPlayer
             }
             catch (Exception) {
                 skin = Skin.Load("Rounded");
+                skin.Initialize();
             }
             renderer = new SkinRenderer();
             renderer.Skin = skin;
