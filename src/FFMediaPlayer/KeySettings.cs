@@ -353,11 +353,7 @@ namespace FFMediaPlayer
         /// <summary>
         /// AspectRatioUp key
         /// </summary>
-        private Keys aspectRatioUp = Keys.RButton | Keys.MButton | Keys.Space | Keys.Control;
-        /// <summary>
-        /// Keys is a flags enum, so OR-ing values combines their bit patterns; mouse-button names
-        /// here add bits to the key code rather than meaning mouse buttons.
-        /// </summary>
+        private Keys aspectRatioUp = Keys.Up | Keys.Control;
         [Category("Sizing / Appearance")]
         public Keys AspectRatioUp
         {
@@ -371,10 +367,7 @@ namespace FFMediaPlayer
         /// <summary>
         /// AspectRatioDown key
         /// </summary>
-        private Keys aspectRatioDown = Keys.Back | Keys.Space | Keys.Control;
-        /// <summary>
-        /// The stored value is the bitwise union of these members, not a sequence of separate keys.
-        /// </summary>
+        private Keys aspectRatioDown = Keys.Down | Keys.Control;
         [Category("Sizing / Appearance")]
         public Keys AspectRatioDown
         {
@@ -388,10 +381,7 @@ namespace FFMediaPlayer
         /// <summary>
         /// OverscanUp key
         /// </summary>
-        private Keys overscanUp = Keys.LButton | Keys.RButton | Keys.MButton | Keys.Control | Keys.Space;
-        /// <summary>
-        /// This combination differs from the OverscanDown default only by the RButton bit.
-        /// </summary>
+        private Keys overscanUp = Keys.Right | Keys.Control;
         [Category("Sizing / Appearance")]
         public Keys OverscanUp
         {
@@ -405,7 +395,7 @@ namespace FFMediaPlayer
         /// <summary>
         /// OverscanDown key
         /// </summary>
-        private Keys overscanDown = Keys.LButton | Keys.MButton | Keys.Control | Keys.Space;
+        private Keys overscanDown = Keys.Left | Keys.Control;
         [Category("Sizing / Appearance")]
         public Keys OverscanDown
         {
