@@ -145,7 +145,7 @@ namespace FFPlayer.Tests
 			try
 			{
 				player.MainForm.Show();
-				SkinnedProgressBar bar = ToolStrips(player.MainForm).SelectMany(t => t.Items.OfType<SkinnedToolStripProgessBar>()).Single().ProgressBar;
+				SkinnedProgressBar bar = ToolStrips(player.MainForm).SelectMany(t => t.Items.OfType<SkinnedToolStripProgressBar>()).Single().ProgressBar;
 				Pointer("sleep 0");
 				Point right = bar.PointToScreen(new Point(bar.Width - 4, bar.Height / 2));
 				Pointer("mousemove " + right.X + " " + right.Y + " mousedown 1");

@@ -750,12 +750,12 @@ namespace FFMediaPlayer
             // Events whose Modifiers equal LWin or RWin are ignored.
             if (e.Modifiers == Keys.LWin || e.Modifiers == Keys.RWin) return;
             
-            if (!this.HandleGlabalKeys(e))
+            if (!this.HandleGlobalKeys(e))
             {
                 this.HandleKeys(e, Settings.KeySettings);
             }
         }
-        private bool HandleGlabalKeys(KeyEventArgs e)
+        private bool HandleGlobalKeys(KeyEventArgs e)
         {
             // Any key arriving with SuppressKeyPress set is consumed here, even if it is not one
             // of the media keys below, and never reaches HandleKeys.

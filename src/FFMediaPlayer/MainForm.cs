@@ -121,7 +121,7 @@ namespace FFMediaPlayer
         private System.Windows.Forms.ToolStripButton btnMinimize;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
         private System.Windows.Forms.ToolStripLabel label;
-        private SkinnedToolStripProgessBar volumeBar;
+        private SkinnedToolStripProgressBar volumeBar;
         private System.Windows.Forms.ToolStripButton btnMute;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator5;
         private System.Windows.Forms.ToolStripSeparator toolStripMenuItem11;
@@ -163,7 +163,7 @@ namespace FFMediaPlayer
         private Rectangle oldBounds;
 		private int oldListSize;
 
-        private IntPtr lastForegroundindow = IntPtr.Zero;
+        private IntPtr lastForegroundWindow = IntPtr.Zero;
         private SkinRenderer renderer;
         private bool seekPlaying = true;
         private System.Windows.Forms.Timer clickTimer;
@@ -282,7 +282,7 @@ namespace FFMediaPlayer
             this.btnMinimize = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
             this.label = new System.Windows.Forms.ToolStripLabel();
-            this.volumeBar = new FFMediaPlayer.SkinnedToolStripProgessBar();
+            this.volumeBar = new FFMediaPlayer.SkinnedToolStripProgressBar();
             this.btnMute = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
             this.timer = new System.Windows.Forms.Timer(this.components);
@@ -1360,7 +1360,7 @@ namespace FFMediaPlayer
 		private void tray_MouseDown(object sender, MouseEventArgs e) {
 			if (e.Button == MouseButtons.Left) {
 				// don't restore foreground window when it's the main form
-				if (lastForegroundindow == this.Handle) {
+				if (lastForegroundWindow == this.Handle) {
 					mediaPlayer.Minimize();
 				}
 				else {
@@ -1372,7 +1372,7 @@ namespace FFMediaPlayer
 		private void tray_MouseMove(object sender, MouseEventArgs e) {
 			// The foreground window is sampled while the pointer hovers the icon, before the
 			// click, so it reflects what the user was looking at.
-			lastForegroundindow = MainForm.GetForegroundWindow();
+			lastForegroundWindow = MainForm.GetForegroundWindow();
 		}
 
 		private void tray_Click(object sender, EventArgs e) {
@@ -1934,7 +1934,7 @@ namespace FFMediaPlayer
         private void All_MouseMove(object sender, MouseEventArgs e) {
             // Remembered on every move, so a later click can tell whether this window was already
             // in front. ignoreClick and the tray handler read it.
-            lastForegroundindow = GetForegroundWindow();
+            lastForegroundWindow = GetForegroundWindow();
             if (drag) {
                 Cursor = Cursors.Hand;
 
@@ -1945,31 +1945,31 @@ namespace FFMediaPlayer
 
                 // The new position is the location at mouse-down plus the total pointer travel
                 // since then, not an incremental step.
-                Point formposision = new Point(this.location.X, this.location.Y);
-                formposision.Offset(curScreenCursor.X - this.cursor.X, curScreenCursor.Y - this.cursor.Y);
+                Point formPosition = new Point(this.location.X, this.location.Y);
+                formPosition.Offset(curScreenCursor.X - this.cursor.X, curScreenCursor.Y - this.cursor.Y);
 
                 // Snaps the dragged window to an edge once it comes within 15 pixels. The left and
                 // top edges snap to coordinate 0, and the right and bottom edges snap to the
                 // primary screen's working area. For example, with a right edge of 1920, width 800
                 // and x 1110, the window's right edge is 1910, so x becomes 1120.
-                if (formposision.X < AUTOPINSIZE && formposision.X > -AUTOPINSIZE) {
-                    formposision.X = 0;
+                if (formPosition.X < AUTOPINSIZE && formPosition.X > -AUTOPINSIZE) {
+                    formPosition.X = 0;
                 }
-                else if (formposision.X + Width < Screen.PrimaryScreen.WorkingArea.Right + AUTOPINSIZE) {
-                    if (formposision.X + Width > Screen.PrimaryScreen.WorkingArea.Right - AUTOPINSIZE) {
-                        formposision.X = Screen.PrimaryScreen.WorkingArea.Right - Width;
+                else if (formPosition.X + Width < Screen.PrimaryScreen.WorkingArea.Right + AUTOPINSIZE) {
+                    if (formPosition.X + Width > Screen.PrimaryScreen.WorkingArea.Right - AUTOPINSIZE) {
+                        formPosition.X = Screen.PrimaryScreen.WorkingArea.Right - Width;
                     }
                 }
 
-                if (formposision.Y < AUTOPINSIZE && formposision.Y > -AUTOPINSIZE) {
-                    formposision.Y = 0;
+                if (formPosition.Y < AUTOPINSIZE && formPosition.Y > -AUTOPINSIZE) {
+                    formPosition.Y = 0;
                 }
-                else if (formposision.Y + Height < Screen.PrimaryScreen.WorkingArea.Bottom + AUTOPINSIZE) {
-                    if (formposision.Y + Height > Screen.PrimaryScreen.WorkingArea.Bottom - AUTOPINSIZE) {
-                        formposision.Y = Screen.PrimaryScreen.WorkingArea.Bottom - Height;
+                else if (formPosition.Y + Height < Screen.PrimaryScreen.WorkingArea.Bottom + AUTOPINSIZE) {
+                    if (formPosition.Y + Height > Screen.PrimaryScreen.WorkingArea.Bottom - AUTOPINSIZE) {
+                        formPosition.Y = Screen.PrimaryScreen.WorkingArea.Bottom - Height;
                     }
                 }
-                Location = formposision;
+                Location = formPosition;
             }
             else if (resize) {
                 SetSize(Cursor.Position.X, Cursor.Position.Y);
@@ -1999,7 +1999,7 @@ namespace FFMediaPlayer
                         firstClick = true;
                         // A first click on a window that was not in front only activates it and
                         // must not pause playback. Fullscreen always counts the click.
-                        ignoreClick = ((lastForegroundindow != this.Handle) && !Fullscreen);
+                        ignoreClick = ((lastForegroundWindow != this.Handle) && !Fullscreen);
                         this.clickTimer.Start();
                     }
                     else {

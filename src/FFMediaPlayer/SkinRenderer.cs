@@ -195,10 +195,10 @@ namespace FFMediaPlayer
                 else
                 {
                     // otherwise, if no specified splitter img
-                    Point startt = new Point(e.Item.Width / 2, 0);
+                    Point start = new Point(e.Item.Width / 2, 0);
                     // The fallback line is centred; for an item 6 pixels wide it is drawn at x 3.
                     Point end = new Point(e.Item.Width / 2, e.Item.Height);
-                    e.Graphics.DrawLine(Pens.Gray, startt, end);
+                    e.Graphics.DrawLine(Pens.Gray, start, end);
                 }
             }
             else
@@ -332,7 +332,7 @@ namespace FFMediaPlayer
         /// </summary>
         /// <param name="e">PaintEventHandler</param>
         /// <param name="bar">Volume bar being painted</param>
-        public void DrawVolumeBar(PaintEventArgs e, SkinnedToolStripProgessBar bar)
+        public void DrawVolumeBar(PaintEventArgs e, SkinnedToolStripProgressBar bar)
         {
             e.Graphics.DrawRectangle(this.Skin.MenuBorder, new Rectangle(0, 0, bar.Width - 1, bar.Height - 1));
             // Multiply before dividing so integer division does not truncate the fraction to zero.

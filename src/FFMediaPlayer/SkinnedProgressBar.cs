@@ -43,8 +43,8 @@ namespace FFMediaPlayer
 				if(renderer != null)
 				{
 					// The whole bar is drawn in the background pass. ToolStripItem must be a
-					// SkinnedToolStripProgessBar whenever a renderer is set, or this cast throws.
-					renderer.DrawVolumeBar(pevent, ((SkinnedToolStripProgessBar)this.ToolStripItem));			
+					// SkinnedToolStripProgressBar whenever a renderer is set, or this cast throws.
+					renderer.DrawVolumeBar(pevent, ((SkinnedToolStripProgressBar)this.ToolStripItem));			
 				}
 				else
 				{

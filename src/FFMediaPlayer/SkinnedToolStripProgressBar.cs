@@ -6,9 +6,9 @@ namespace FFMediaPlayer
     /// Hosts a SkinnedProgressBar so it can sit on a ToolStrip; every property below forwards to
     /// the hosted control.
     /// </summary>
-    public class SkinnedToolStripProgessBar : ToolStripControlHost 
+    public class SkinnedToolStripProgressBar : ToolStripControlHost 
     {
-        public SkinnedToolStripProgessBar()
+        public SkinnedToolStripProgressBar()
             : base(new SkinnedProgressBar())
         {
             // Gives the hosted bar a back-reference to this item; it has to be set right after
