@@ -165,12 +165,12 @@ namespace FFMediaPlayer
             show = false;
 
             // out: move down
-            PointF start = new PointF(0, Screen.PrimaryScreen.Bounds.Height);
+            PointF end = new PointF(0, Screen.PrimaryScreen.Bounds.Height);
             // Moves from the current Y down to the screen height; the form stays Visible and ends
             // just below the bottom edge.
-            PointF end = new PointF(0, Location.Y);
+            PointF start = new PointF(0, Location.Y);
 
-            effect = new MoveEffect(end, start, moveDuration);
+            effect = new MoveEffect(start, end, moveDuration);
             effect.ProgressType = BasicEffect.ProgressTypes.Sine;
 
             effect.Start(DateTime.Now);

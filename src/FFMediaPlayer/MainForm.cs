@@ -1848,7 +1848,7 @@ namespace FFMediaPlayer
                 pos = 1;
             }
             else {
-                pos = (double)(x - padding) / (double)(width - 2 * padding);
+                pos = (double)(x - padding) / (width - 2 * padding);
             }
             return pos;
         }
@@ -1940,12 +1940,11 @@ namespace FFMediaPlayer
 
                 const int AUTOPINSIZE = 15;
 
-                Point curScreenCursor;
-                curScreenCursor = Cursor.Position;
+                Point curScreenCursor = Cursor.Position;
 
                 // The new position is the location at mouse-down plus the total pointer travel
                 // since then, not an incremental step.
-                Point formPosition = new Point(this.location.X, this.location.Y);
+                Point formPosition = this.location;
                 formPosition.Offset(curScreenCursor.X - this.cursor.X, curScreenCursor.Y - this.cursor.Y);
 
                 // Snaps the dragged window to an edge once it comes within 15 pixels. The left and
@@ -2507,8 +2506,7 @@ namespace FFMediaPlayer
         /// 50 means 0.5.
         /// </summary>
         public void SetZoom(int zoom) {
-            double factor = zoom / 100.0;
-            SetZoom(factor);
+            SetZoom(zoom / 100.0);
         }
 
         /// <summary>
@@ -2701,13 +2699,12 @@ namespace FFMediaPlayer
 
         private void MainForm_MouseWheel(object sender, MouseEventArgs e) {
             if (PlaylistVisible && listView.Items.Count > 0) {
-                Rectangle rect = listView.Bounds;
-                if (rect.Contains(listView.PointToClient(System.Windows.Forms.Cursor.Position))) {
+                if (listView.Bounds.Contains(listView.PointToClient(System.Windows.Forms.Cursor.Position))) {
                     // When the pointer is over a playlist whose rows overflow its client height,
                     // the wheel is left to scroll the list. Zoom and resize only happen when the
                     // rows all fit. The row height comes from the first item.
-                    int listOldHeight = listView.Items[0].Bounds.Height * listView.Items.Count;
-                    if (listOldHeight > listView.ClientSize.Height) {
+                    int rowsHeight = listView.Items[0].Bounds.Height * listView.Items.Count;
+                    if (rowsHeight > listView.ClientSize.Height) {
                         return;
                     }
                 }
@@ -2719,8 +2716,7 @@ namespace FFMediaPlayer
                     int zoom = (int)Math.Round(1000.0 * this.videoPanel.Width / mediaPlayer.VideoWidth);
                     // One notch is a Delta of 120, so each notch changes the zoom by 125. Wheel
                     // forward shrinks: Delta 120 gives -125.
-                    int add = -125 * e.Delta / 120;
-                    zoom += add;
+                    zoom += -125 * e.Delta / 120;
                     // Integer division snaps down to a multiple of 125. For example, 1000+125
                     // stays 1125, and 1010-125=885 becomes 875.
                     zoom = 125 * (zoom / 125);
@@ -2769,8 +2765,7 @@ namespace FFMediaPlayer
         }
 
         private void volumeBar_MouseMove(object sender, MouseEventArgs e) {
-            string volume = string.Format(Loc["strVolume"], mediaPlayer.Volume);
-            progressBar.MessageString = volume;
+            progressBar.MessageString = string.Format(Loc["strVolume"], mediaPlayer.Volume);
             if (seek) {
                 mediaPlayer.Volume = GetVolume(e.X);
                 return;
@@ -2947,14 +2942,14 @@ namespace FFMediaPlayer
         private void listView_MouseMove(object sender, MouseEventArgs e) {
             if (moveEntry) {
                 int index = GetPlaylistInsertIndex(Cursor.Position.X, Cursor.Position.Y);
-                bool sourceIsDest = true;
+                bool canMove = true;
                 foreach (int i in listView.SelectedIndices) {
                     if (i == index || i == index - 1) {
-                        sourceIsDest = false;
+                        canMove = false;
                         break;
                     }
                 }
-                if (sourceIsDest) {
+                if (canMove) {
                     mediaPlayer.Playlist.MoveItems(new ArrayList(listView.SelectedIndices), index);
                 }
             }

@@ -119,10 +119,10 @@ namespace FFMediaPlayer
             if (e.Item is ToolStripLabel)
             {
                 // use the default text format when the label text is wider than the label
-                ToolStripLabel l = (ToolStripLabel)e.Item;
+                ToolStripLabel label = (ToolStripLabel)e.Item;
                 // MeasureString returns a float width, compared here against the integer label
                 // width.
-                if (l.Width < e.Graphics.MeasureString(l.Text, l.Font).Width)
+                if (label.Width < e.Graphics.MeasureString(label.Text, label.Font).Width)
                 {
                     // Default means left and top alignment with none of the item's other flags.
                     // This applies only when the measured text is wider than the label.
@@ -338,28 +338,28 @@ namespace FFMediaPlayer
             // Multiply before dividing so integer division does not truncate the fraction to zero.
             // With Value 50, Maximum 100 and Width 102 the filled part is 50 * 100 / 100 = 50
             // pixels. A Maximum of zero throws DivideByZeroException.
-            int width = bar.Value * (bar.Width - 2) / bar.Maximum;
-            // The rest of the interior, so width + width2 always equals Width - 2 and the two
-            // parts meet with no gap. In the example above this is 102 - 50 - 2 = 50.
-            int width2 = bar.Width - width - 2;
-            Rectangle rectangle = new Rectangle(1, 1, width, bar.Height - 2);
-            Rectangle rect = new Rectangle(width + 1, 1, width2, bar.Height - 2);
+            int filledWidth = bar.Value * (bar.Width - 2) / bar.Maximum;
+            // The rest of the interior, so filledWidth + remainingWidth always equals Width - 2 and
+            // the two parts meet with no gap. In the example above this is 102 - 50 - 2 = 50.
+            int remainingWidth = bar.Width - filledWidth - 2;
+            Rectangle filledRect = new Rectangle(1, 1, filledWidth, bar.Height - 2);
+            Rectangle remainingRect = new Rectangle(filledWidth + 1, 1, remainingWidth, bar.Height - 2);
             // Zero-width parts are skipped; this happens when Value is 0 or equals Maximum.
-            if (rect.Width > 0)
+            if (remainingRect.Width > 0)
             {
                 // Both parts use a brush sized to the whole bar, so the gradient is continuous
                 // across the boundary between them.
-                using (Brush backBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressBackMarquee1, this.Skin.ProgressBackMarquee2, (float)70))
+                using (Brush backBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressBackMarquee1, this.Skin.ProgressBackMarquee2, 70))
                 {
-                    e.Graphics.FillRectangle(backBrush, rect);
+                    e.Graphics.FillRectangle(backBrush, remainingRect);
                 }
             }
 
-            if (rectangle.Width > 0)
+            if (filledRect.Width > 0)
             {
-                using (Brush frontBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressFrontMarquee1, this.Skin.ProgressFrontMarquee2, (float)70))
+                using (Brush frontBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressFrontMarquee1, this.Skin.ProgressFrontMarquee2, 70))
                 {
-                    e.Graphics.FillRectangle(frontBrush, rectangle);
+                    e.Graphics.FillRectangle(frontBrush, filledRect);
                 }
             }
         }
@@ -371,9 +371,9 @@ namespace FFMediaPlayer
         /// <param name="bar">SeekBar Control</param>
         public void DrawSeekBar(PaintEventArgs e, SeekBar bar)
         {
-            float num1;
-            RectangleF rectangle;
-            Rectangle rect;
+            float playedWidth;
+            RectangleF playedRect;
+            Rectangle remainingRect;
             Rectangle clipRectangle = e.ClipRectangle;
 
             // If the clip rectangle's width and height are greater than 0
@@ -383,70 +383,70 @@ namespace FFMediaPlayer
                 if (e.ClipRectangle.Height > 0)
                 {
                     // Draw into the bar's back buffer image
-                    Graphics aGraphic = Graphics.FromImage(bar.Image);
+                    Graphics bufferGraphics = Graphics.FromImage(bar.Image);
                     // No smoothing or pixel offset while the background is filled, so its integer
                     // edges stay sharp.
-                    aGraphic.SmoothingMode = SmoothingMode.None;
-                    aGraphic.PixelOffsetMode = PixelOffsetMode.None;
+                    bufferGraphics.SmoothingMode = SmoothingMode.None;
+                    bufferGraphics.PixelOffsetMode = PixelOffsetMode.None;
 
                     // if we draw a border around the seekbar then,
                     if (bar.DrawBorder)
                     {
                         // draw the border with the skin's menu border pen
-                        aGraphic.DrawRectangle(this.Skin.MenuBorder, 0, 0, bar.Width - 1, bar.Height - 1);
+                        bufferGraphics.DrawRectangle(this.Skin.MenuBorder, 0, 0, bar.Width - 1, bar.Height - 1);
 
                         // width of the played part inside the border
-                        num1 = bar.RelativePosition * (bar.Width - 2);
+                        playedWidth = bar.RelativePosition * (bar.Width - 2);
 
                         // remaining part of the bar
-                        rect = new Rectangle(((int)num1) + 1, 1, (bar.Width - ((int)num1)) - 2, bar.Height - 2);
+                        remainingRect = new Rectangle((int)playedWidth + 1, 1, bar.Width - (int)playedWidth - 2, bar.Height - 2);
 
                         // played part of the bar
-                        rectangle = new RectangleF(1f, 1f, num1, (float)(bar.Height - 2));
+                        playedRect = new RectangleF(1f, 1f, playedWidth, bar.Height - 2);
                     }
                     else
                     {
                         // without a border, the played and remaining parts use the whole bar
-                        num1 = bar.RelativePosition * bar.Width;
+                        playedWidth = bar.RelativePosition * bar.Width;
                         // The played width stays a float, but the remaining part starts at its
                         // truncated value. With RelativePosition 0.25 and Width 200, the played
                         // part is 50 and the remaining part runs from x 50 with width 150. A
                         // RelativePosition above 1 gives a negative width, which the check below
                         // skips.
-                        rect = new Rectangle((int)num1, 0, bar.Width - ((int)num1), bar.Height);
-                        rectangle = new RectangleF(0f, 0f, num1, (float)bar.Height);
+                        remainingRect = new Rectangle((int)playedWidth, 0, bar.Width - (int)playedWidth, bar.Height);
+                        playedRect = new RectangleF(0f, 0f, playedWidth, bar.Height);
                     }
 
                     // if the remaining part has an area, then
-                    if (rect.Width > 0)
+                    if (remainingRect.Width > 0)
                     {
                         // fill it with the background gradient
                         using (Brush backBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressBackMarquee1, this.Skin.ProgressBackMarquee2, LinearGradientMode.Horizontal))
                         {
-                            aGraphic.FillRectangle(backBrush, rect);
+                            bufferGraphics.FillRectangle(backBrush, remainingRect);
                         }
                     }
 
                     // turn on anti-aliasing for the played part and the text
-                    aGraphic.SmoothingMode = SmoothingMode.AntiAlias;
+                    bufferGraphics.SmoothingMode = SmoothingMode.AntiAlias;
                     // Anti-aliasing is switched on only after the background is filled. The
                     // fractional right edge of the played part then blends into the background
                     // instead of leaving a hard step.
-                    aGraphic.PixelOffsetMode = PixelOffsetMode.Half;
+                    bufferGraphics.PixelOffsetMode = PixelOffsetMode.Half;
 
                     // if the played part is wider than 0.1 pixel, then
-                    if ((double)num1 > 0.1)
+                    if (playedWidth > 0.1)
                     {
                         // fill it with the foreground gradient
                         using (Brush frontBrush = new LinearGradientBrush(new Rectangle(0, 0, bar.Width, bar.Height), this.Skin.ProgressFrontMarquee1, this.Skin.ProgressFrontMarquee2, LinearGradientMode.Horizontal))
                         {
-                            aGraphic.FillRectangle(frontBrush, rectangle);
+                            bufferGraphics.FillRectangle(frontBrush, playedRect);
                         }
                     }
 
                     // draw the time text at the right end of the bar
-                    Font font = new Font("Arial", (float)bar.TextSize, FontStyle.Bold);
-                    aGraphic.DrawString(bar.TimeString, font,
+                    Font font = new Font("Arial", bar.TextSize, FontStyle.Bold);
+                    bufferGraphics.DrawString(bar.TimeString, font,
                         Brushes.Black, bar.Width - (1f + bar.TimeStringMeasure.Width), (bar.Height - (0.95f * bar.TimeStringMeasure.Height)) / 2f);
 
                     // if there is a message to show
@@ -455,13 +455,13 @@ namespace FFMediaPlayer
                         // draw the message at the left end of the bar with its current transparency
                         using (Brush messageBrush = new SolidBrush(Color.FromArgb((int)(255.0 * bar.MessageAlpha), 0, 0, 0)))
                         {
-                            aGraphic.DrawString(bar.MessageString, font, messageBrush,
+                            bufferGraphics.DrawString(bar.MessageString, font, messageBrush,
                                 3f, (bar.Height - (0.95f * bar.MessageMeasure.Height)) / 2f);
                         }
                     }
 
                     font.Dispose();
-                    aGraphic.Dispose();
+                    bufferGraphics.Dispose();
 
                     // Everything above is drawn into bar.Image first, and only this single copy
                     // reaches the screen, so a partly drawn bar is never shown.

@@ -164,7 +164,7 @@ namespace FFMediaPlayer.Effects {
             double result = 0;
             switch(progressType) {
             case ProgressTypes.Linear:
-                result = (double)diff.Ticks / (double)duration.Ticks;
+                result = (double)diff.Ticks / duration.Ticks;
                 break;
             case ProgressTypes.Sine:
                 // (1 + cos(pi + t*pi)) / 2: slow at both ends; at half duration it gives 0.5.
@@ -188,12 +188,12 @@ namespace FFMediaPlayer.Effects {
                 result = Math.Cos(val2);
                 break;
             case ProgressTypes.SmoothStart:
-                result = (double)diff.Ticks / (double)duration.Ticks;
+                result = (double)diff.Ticks / duration.Ticks;
                 // 1 - sqrt(1 - t): at t = 0.75 this gives 0.5.
                 result = 1 - Math.Sqrt(1 - result);
                 break;
             case ProgressTypes.SmoothEnd:
-                result = (double)diff.Ticks / (double)duration.Ticks;
+                result = (double)diff.Ticks / duration.Ticks;
                 // sqrt(t): at t = 0.25 this gives 0.5.
                 result = Math.Sqrt(result);
                 break;
@@ -201,7 +201,7 @@ namespace FFMediaPlayer.Effects {
                 result = 1;
                 break;
             case ProgressTypes.Delayed:
-                result = (double)diff.Ticks / (double)duration.Ticks;
+                result = (double)diff.Ticks / duration.Ticks;
                 // Stays 0 until the full duration has passed, then jumps to 1.
                 if(result < 1)
                     result = 0;

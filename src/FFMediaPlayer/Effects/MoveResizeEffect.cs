@@ -84,7 +84,7 @@ namespace FFMediaPlayer.Effects
 			/// <value>The destination.</value>
 			public RectangleF Destination
 			{
-				get{ return new RectangleF((float) this.source.X + diff.X, source.Y + diff.Y, source.Width + diff.Width, source.Height + diff.Height); }
+				get{ return new RectangleF(this.source.X + diff.X, source.Y + diff.Y, source.Width + diff.Width, source.Height + diff.Height); }
 				set{ this.diff = new RectangleF(value.X - source.X, value.Y - source.Y, value.Width - source.Width, value.Height - source.Height);	}
 			}
 
