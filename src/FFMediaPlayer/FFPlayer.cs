@@ -680,33 +680,31 @@ namespace FFMediaPlayer
                 {
                     int eventCode = videoPlayer.GetEvent();
 
-                    DirectShowLib.EventCode ec = (DirectShowLib.EventCode)eventCode;
-
                     if (eventCode == -1)
                     {
                         break;
                     }
-                    if (ec == (DirectShowLib.EventCode)EC_VIDEO_SIZE_CHANGED)
+                    if (eventCode == EC_VIDEO_SIZE_CHANGED)
                     {
                         videoPlayer.VideoSizeChanged();
                     }
-                    else if (ec == (DirectShowLib.EventCode)0x16)
-                    {
-                        videoPlayer.BeginChangeDisplay();
-                        videoPlayer.VideoSizeChanged();
-                        videoPlayer.EndChangeDisplay();
-                    }
-                    else if (ec == (DirectShowLib.EventCode)0x53)
+                    else if (eventCode == 0x16)
                     {
                         videoPlayer.BeginChangeDisplay();
                         videoPlayer.VideoSizeChanged();
                         videoPlayer.EndChangeDisplay();
                     }
-                    else if (ec == (DirectShowLib.EventCode)EC_COMPLETE)
+                    else if (eventCode == 0x53)
+                    {
+                        videoPlayer.BeginChangeDisplay();
+                        videoPlayer.VideoSizeChanged();
+                        videoPlayer.EndChangeDisplay();
+                    }
+                    else if (eventCode == EC_COMPLETE)
                     {
                         OnFileEnd();
                     }
-                    else if (ec == (DirectShowLib.EventCode)EC_LENGTH_CHANGED)
+                    else if (eventCode == EC_LENGTH_CHANGED)
                     {
                         OnLengthChanged();
                     }
@@ -716,8 +714,7 @@ namespace FFMediaPlayer
             {
                 // The query id is read from LParam and compared against WA_TIME. Other WM_USER
                 // queries are still reported as handled but leave Result untouched.
-                IntPtr wparam = m.LParam;
-                if (wparam.ToInt32() == WA_TIME)
+                if (m.LParam.ToInt32() == WA_TIME)
                 {
                     if (m.WParam.ToInt32() == 0)
                     {
@@ -1161,15 +1158,14 @@ namespace FFMediaPlayer
 				if (Settings.ExponentialAudio)
 				{
 					// inverse mapping
-					double tmp = (double) (videoPlayer.Volume + 10000) / 2500;
-					int result = (int) Math.Round(Math.Pow(10, tmp) / 100);
-					return result;
+					double exponent = (double) (videoPlayer.Volume + 10000) / 2500;
+					return (int) Math.Round(Math.Pow(10, exponent) / 100);
 				}
 				else
 				{
-					double tmp = (double) (videoPlayer.Volume + 10000) / 10000;
-					tmp = tmp * tmp;
-					return (int) Math.Round (tmp * 100);
+					double fraction = (double) (videoPlayer.Volume + 10000) / 10000;
+					fraction = fraction * fraction;
+					return (int) Math.Round (fraction * 100);
 				}
 			}
 			// Maps 0..100 onto the renderer's attenuation range, -10000 (silent) to 0 (full).
@@ -1193,9 +1189,8 @@ namespace FFMediaPlayer
 					{
 						// Exponential curve: 50 gives log10(5000) = 3.699, then 3.699 * 2500 -
 						// 10000 = -753. A value of 1 gives log10(100) = 2, which is -5000.
-						double vol = Math.Log10(100 * value);
-						int vol2 = (int) (vol * 2500) - 10000;
-						this.videoPlayer.Volume = vol2;
+						double exponent = Math.Log10(100 * value);
+						this.videoPlayer.Volume = (int) (exponent * 2500) - 10000;
 						mainForm.Volume = value;
 					}
 				}
@@ -1212,8 +1207,7 @@ namespace FFMediaPlayer
 					}
 					// Square-root curve: 25 gives sqrt(0.25) = 0.5, which is -5000. The getter
 					// squares it back: 0.5 * 0.5 * 100 = 25.
-					int vol2 = -10000 + (int)(Math.Sqrt(vol) * 10000);
-					this.videoPlayer.Volume = vol2;
+					this.videoPlayer.Volume = -10000 + (int)(Math.Sqrt(vol) * 10000);
 					mainForm.Volume = value;
 				}
 			}
@@ -1603,8 +1597,7 @@ namespace FFMediaPlayer
 				p.Dispose();
 				started = true;
 			}
-			MediaRemote rem = FFMediaPlayer.MediaRemote.WaitGetMediaRemote(processID, started ? 30 : 5);
-			return rem;
+			return FFMediaPlayer.MediaRemote.WaitGetMediaRemote(processID, started ? 30 : 5);
 		}
 		#endregion
 	}

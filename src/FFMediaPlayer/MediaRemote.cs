@@ -29,8 +29,8 @@ namespace FFMediaPlayer {
                 channel = CreateChannel();
                 // Creation is retried for up to 5 seconds, forcing a collection and sleeping 20 ms
                 // between attempts, while CreateChannel keeps returning null.
-                DateTime T = DateTime.Now.AddSeconds(5);
-                while(DateTime.Now < T) {
+                DateTime deadline = DateTime.Now.AddSeconds(5);
+                while(DateTime.Now < deadline) {
                     if(channel != null) break;
                     GC.Collect();
                     Thread.Sleep(20);
@@ -75,11 +75,11 @@ namespace FFMediaPlayer {
         /// </summary>
         public static MediaRemote WaitGetMediaRemote(int processId, int seconds) {
             MediaRemote Remote = GetMediaRemote(processId);
-            DateTime T = DateTime.Now.AddSeconds(seconds);
+            DateTime deadline = DateTime.Now.AddSeconds(seconds);
             while(Remote == null) {
                 Remote = GetMediaRemote(processId);
                 Thread.Sleep(20);
-                if(DateTime.Now > T)
+                if(DateTime.Now > deadline)
                     break;
             }
             return Remote;
@@ -105,8 +105,7 @@ namespace FFMediaPlayer {
                     return null;
                 }
             }
-            MediaRemote result = TryGetRemoteObject("ipc://FFPlayerRemote." + processId.ToString() + "/Remote");
-            return result;
+            return TryGetRemoteObject("ipc://FFPlayerRemote." + processId.ToString() + "/Remote");
         }
 
         private static MediaRemote TryGetRemoteObject(string name) {

@@ -83,8 +83,8 @@ namespace FFMediaPlayer
                 DirectoryInfo[] dirs = new DirectoryInfo(fileName).GetDirectories();
                 foreach (DirectoryInfo dir in dirs)
                 {
-                    FileInfo[] files1 = dir.GetFiles();
-                    foreach (FileInfo file in files1)
+                    FileInfo[] subFolderFiles = dir.GetFiles();
+                    foreach (FileInfo file in subFolderFiles)
                     {
                         if (!IsPlaylist(file.Extension))
                             Add(file);
@@ -139,18 +139,18 @@ namespace FFMediaPlayer
                         }
                         else if (Directory.Exists(file))
                         {
-                            FileInfo[] files1 = new DirectoryInfo(file).GetFiles();
-                            foreach (FileInfo file1 in files1)
-                                if (!IsPlaylist(file1.Extension))
-                                    destIndex += Insert(file1, destIndex);
+                            FileInfo[] folderFiles = new DirectoryInfo(file).GetFiles();
+                            foreach (FileInfo folderFile in folderFiles)
+                                if (!IsPlaylist(folderFile.Extension))
+                                    destIndex += Insert(folderFile, destIndex);
 
                             DirectoryInfo[] dirs = new DirectoryInfo(file).GetDirectories();
                             foreach (DirectoryInfo dir in dirs)
                             {
-                                FileInfo[] files2 = dir.GetFiles();
-                                foreach (FileInfo file2 in files2)
-                                    if (!IsPlaylist(file2.Extension))
-                                        destIndex += Insert(file2, destIndex);
+                                FileInfo[] subFolderFiles = dir.GetFiles();
+                                foreach (FileInfo subFolderFile in subFolderFiles)
+                                    if (!IsPlaylist(subFolderFile.Extension))
+                                        destIndex += Insert(subFolderFile, destIndex);
                             }
                         }
                     }

@@ -20,31 +20,28 @@ namespace FFMediaPlayer
                 string framework20 = GetFrameworkVersion20();
                 // Removing "\system32" from the system folder gives the Windows directory that
                 // contains Microsoft.Net.
-                string systemDir = Environment.GetFolderPath(Environment.SpecialFolder.System).Replace("\\system32", "");
-                string frameworkDir = systemDir + "\\Microsoft.Net\\Framework\\" + framework20 + "\\ngen.exe";
-                if (System.IO.File.Exists(frameworkDir))
+                string windowsDir = Environment.GetFolderPath(Environment.SpecialFolder.System).Replace("\\system32", "");
+                string ngenPath = windowsDir + "\\Microsoft.Net\\Framework\\" + framework20 + "\\ngen.exe";
+                if (System.IO.File.Exists(ngenPath))
                 {
-                    ProcessStartInfo psi = new ProcessStartInfo(frameworkDir);
+                    ProcessStartInfo psi = new ProcessStartInfo(ngenPath);
 
                     psi.CreateNoWindow = true;
                     psi.WindowStyle = ProcessWindowStyle.Hidden;
                     psi.UseShellExecute = true;
-                    psi.WindowStyle = ProcessWindowStyle.Hidden;
-                    psi.CreateNoWindow = true;
                     // The same ProcessStartInfo is reused for every step, and only Arguments
                     // changes between runs.
-                    psi.Arguments = "uninstall " + "FFPlayer";
+                    psi.Arguments = "uninstall FFPlayer";
                     Process compiler = new Process();
                     compiler.StartInfo = psi;
                     compiler.Start();
-                    psi.UseShellExecute = true;
-                    psi.Arguments = "uninstall " + "DirectShowLib";
+                    psi.Arguments = "uninstall DirectShowLib";
                     compiler = new Process();
                     compiler.StartInfo = psi;
                     compiler.Start();
 
                     // The two uninstall runs are started without waiting for the first;
-                    // WaitForExit on the next line waits only for the DirectShowLib uninstall.
+                    // WaitForExit below waits only for the DirectShowLib uninstall.
                     psi.Arguments = "install \"" + Path.Combine(Application.StartupPath, Process.GetCurrentProcess().ProcessName + ".exe") + "\"";
                     compiler.WaitForExit();
                     compiler = new Process();

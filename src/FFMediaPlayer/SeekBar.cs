@@ -104,7 +104,7 @@ namespace FFMediaPlayer
                 if(this.dur <= 0)
                     return 0;
 
-                return (float)this.pos / (float)this.dur;
+                return (float)this.pos / this.dur;
             }
         }
 

@@ -318,25 +318,25 @@ namespace FFMediaPlayer {
             // verbs or handlers survive.
             Registry.ClassesRoot.CreateSubKey(RegName).Close();
             Registry.ClassesRoot.DeleteSubKeyTree(RegName);
-            RegistryKey keyAll = Registry.ClassesRoot.CreateSubKey(RegName);
-            keyAll.SetValue(String.Empty, RegName);
+            RegistryKey progIdKey = Registry.ClassesRoot.CreateSubKey(RegName);
+            progIdKey.SetValue(String.Empty, RegName);
             string path = System.IO.Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Remove(0, 6), Process.GetCurrentProcess().ProcessName + ".exe");
             string exeName = "\"" + path + "\"";
-            RegistryKey keyIcon = keyAll.CreateSubKey(@"DefaultIcon");
+            RegistryKey subKey = progIdKey.CreateSubKey(@"DefaultIcon");
             // ",0" selects the first icon resource in the exe.
-            keyIcon.SetValue(String.Empty, path + ",0");
-            keyIcon.Close();
-            keyIcon = keyAll.CreateSubKey(@"shellex\ContextMenuHandlers\FF Player");
-            keyIcon.SetValue(String.Empty, guid);
-            keyIcon.Close();
-            keyIcon = keyAll.CreateSubKey(@"shell\open\DropTarget");
-            keyIcon.SetValue("CLSID", guid);
-            keyIcon.Close();
-            keyIcon = keyAll.CreateSubKey(@"shell\open\command");
+            subKey.SetValue(String.Empty, path + ",0");
+            subKey.Close();
+            subKey = progIdKey.CreateSubKey(@"shellex\ContextMenuHandlers\FF Player");
+            subKey.SetValue(String.Empty, guid);
+            subKey.Close();
+            subKey = progIdKey.CreateSubKey(@"shell\open\DropTarget");
+            subKey.SetValue("CLSID", guid);
+            subKey.Close();
+            subKey = progIdKey.CreateSubKey(@"shell\open\command");
             // The quotes keep paths with spaces intact. %L passes the long file name.
-            keyIcon.SetValue(String.Empty, exeName + " \"%L\"");
-            keyIcon.Close();
-            keyAll.Close();
+            subKey.SetValue(String.Empty, exeName + " \"%L\"");
+            subKey.Close();
+            progIdKey.Close();
         }
 
         private static void RebuildShellIconCache() {
@@ -354,11 +354,11 @@ namespace FFMediaPlayer {
         }
 
         [ComRegisterFunction()]
-        static void RegisterServer(string str1) {
+        static void RegisterServer(string registryKey) {
         }
 
         [ComUnregisterFunction()]
-        static void UnregisterServer(string str1) {
+        static void UnregisterServer(string registryKey) {
             // The first failing step silently skips all later ones.
             try {
                 RegistryKey key = Registry.LocalMachine;
