@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.ComponentModel;
-using Extensions;
 
 namespace ContextMenuExtension
 {
@@ -217,19 +216,19 @@ namespace ContextMenuExtension
 				{
 					// Index UInt32.MaxValue asks DragQueryFile for the file count instead of a
 					// name.
-					UInt32 fileCount=Helpers.DragQueryFile((UInt32)m_hDrop, UInt32.MaxValue, null, 0);
+					UInt32 fileCount=Helpers.DragQueryFile(m_hDrop, UInt32.MaxValue, null, 0);
 					files=new String[fileCount];
 					for (int i=0;i<fileCount;i++)
 					{
 					        // With a null buffer the length comes back without the terminator, so
 					        // one is added. For "C:\a.mp4" the length is 8 and the capacity is 9.
-					        UInt32 charCount = Helpers.DragQueryFile ((UInt32)m_hDrop, (UInt32) i, null, 0) + 1;
+					        UInt32 charCount = Helpers.DragQueryFile (m_hDrop, (UInt32) i, null, 0) + 1;
 
-                        		StringBuilder fileCS = new StringBuilder ((int) charCount);
+                        		StringBuilder fileName = new StringBuilder ((int) charCount);
 
-					        Helpers.DragQueryFile ((UInt32) m_hDrop, (UInt32) i, fileCS, fileCS.Capacity);
+					        Helpers.DragQueryFile (m_hDrop, (UInt32) i, fileName, fileName.Capacity);
 
-					        files[i] = fileCS.ToString ();
+					        files[i] = fileName.ToString ();
 					}
 
 					// This runs after Files is filled and before insertion, so a derived class can
@@ -237,11 +236,11 @@ namespace ContextMenuExtension
 					OnQueryContextMenu();
 
 					//Insert the menuItem
-					int lastCommand=CreateMenuItems(hMenu,iMenu, idCmdFirst);
+					int nextCommand=CreateMenuItems(hMenu,iMenu, idCmdFirst);
 
 					//Return an HRESULT value with the severity set to SEVERITY_SUCCESS. 
 					//Set the code value to the offset of the largest command identifier that was assigned, plus one. 
-					nMenuItemsAdded=lastCommand-idCmdFirst;
+					nMenuItemsAdded=nextCommand-idCmdFirst;
 				}
 			}
 			catch (Exception)
@@ -430,10 +429,10 @@ namespace ContextMenuExtension
 				format.tymed = TYMED.TYMED_HGLOBAL;
 
 				//Check if any files of our wanted format is supported.
-				int hasData=pDataObj.QueryGetData(ref format);
+				int hr=pDataObj.QueryGetData(ref format);
 				// S_OK (0) means CF_HDROP is available. Any other format is ignored and Drop still
 				// returns 0.
-				if (hasData==0)
+				if (hr==(int)HRESULT.S_OK)
 				{
 					//STORAGE MEDIUM DATA 
 					//STGMEDIUM: Container for storage medium data and the method used to transfer that data.
@@ -449,11 +448,11 @@ namespace ContextMenuExtension
 					{
 					        UInt32 charCount = Helpers.DragQueryFile (medium.hGlobal, (UInt32) i, null, 0) + 1;
 
-                        		StringBuilder fileCS = new StringBuilder ((int) charCount);
+                        		StringBuilder fileName = new StringBuilder ((int) charCount);
 
-					        Helpers.DragQueryFile (medium.hGlobal, (UInt32) i, fileCS, fileCS.Capacity);
+					        Helpers.DragQueryFile (medium.hGlobal, (UInt32) i, fileName, fileName.Capacity);
 
-					        files[i] = fileCS.ToString ();
+					        files[i] = fileName.ToString ();
 					}
 
 					// The keys held at the drop come in grfKeyState (MK_SHIFT 4, MK_CONTROL 8), not in
@@ -479,7 +478,7 @@ namespace ContextMenuExtension
 		/// <param name="hMenu">Menu handle</param>
 		/// <param name="position">The position of the first new item. Zero indexed.</param>
 		/// <param name="firstCmd">The first ID number of the new items</param>
-		/// <returns>Returns the ID of the last menuitem in the tree</returns>
+		/// <returns>Returns the ID after the last menuitem in the tree</returns>
 		private int CreateMenuItems(UInt32 hMenu,UInt32 position,int firstCmd)
 		{
 			// With no items, nothing is inserted and firstCmd comes back unchanged, so
@@ -519,11 +518,11 @@ namespace ContextMenuExtension
 		/// <summary>
 		/// Fills the command description with a Unicode or ANSI description.
 		/// </summary>
-		/// <param name="comString">The pointer of the command string. Is passed to us by the OS</param>
+		/// <param name="commandString">The pointer of the command string. Is passed to us by the OS</param>
 		/// <param name="text">The text to fill in.</param>
-		/// <param name="maxSize">Maximum number of bytes allowed in comString</param>
+		/// <param name="maxSize">Maximum number of bytes allowed in commandString</param>
 		/// <param name="unicode">Should we fill the string or the wstring?</param>
-		private void FillCommandString(IntPtr comString, string text, int maxSize, bool unicode)
+		private void FillCommandString(IntPtr commandString, string text, int maxSize, bool unicode)
 		{
 			if (unicode)
 			{
@@ -535,8 +534,8 @@ namespace ContextMenuExtension
 				}
 				text+='\0';
 				text+='\0';
-				byte[] strA=System.Text.Encoding.Unicode.GetBytes(text);							
-				Marshal.Copy(strA,0,comString,strA.Length);
+				byte[] bytes=System.Text.Encoding.Unicode.GetBytes(text);							
+				Marshal.Copy(bytes,0,commandString,bytes.Length);
 			}
 			else
 			{				
@@ -547,8 +546,8 @@ namespace ContextMenuExtension
 					text=text.Substring(0,maxSize-1);
 				}
 				text+='\0';
-				byte[] strA=System.Text.Encoding.Default.GetBytes(text);
-				Marshal.Copy(strA,0,comString,strA.Length);
+				byte[] bytes=System.Text.Encoding.Default.GetBytes(text);
+				Marshal.Copy(bytes,0,commandString,bytes.Length);
 			}
 		} // End:ContextMenuWrapper::FillCommandString
 		#endregion Helper Functions

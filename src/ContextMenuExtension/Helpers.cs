@@ -53,7 +53,7 @@ namespace ContextMenuExtension
 			internal static extern int MessageBox(int hWnd, string text, string caption, int type);
 
 			[DllImport("user32", CharSet=CharSet.Unicode)] 
-			internal static extern int InsertMenuItem(uint hmenu, uint uposition, uint uflags, ref MENUITEMINFO mii);
+			internal static extern int InsertMenuItem(uint hmenu, uint uposition, uint fByPosition, ref MENUITEMINFO mii);
 						
 			[DllImport("shell32.dll", CharSet=CharSet.Unicode)]
 			internal static extern int SHGetPathFromIDList(IntPtr pidlFolder, StringBuilder buffer);

@@ -1,10 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Extensions
-{
-}
-
 namespace ContextMenuExtension
 {
 	#region Interfaces

@@ -51,16 +51,16 @@ namespace CorePlayer {
       mediaEventEx.SetNotifyWindow(control.TopLevelControl.Handle, WM_GRAPHNOTIFY, IntPtr.Zero);
 
 
-      IEnumPins pindexEnum = null;
+      IEnumPins pinEnum = null;
       IPin[] pins = new IPin[1];
       int pinsFetched = 0;
 
       
 
-      videoRenderer.EnumPins(out pindexEnum);
+      videoRenderer.EnumPins(out pinEnum);
 
       // Only the renderer's first pin is read; if it has none, videoPin keeps its earlier value.
-      pindexEnum.Next(1, pins, out pinsFetched);
+      pinEnum.Next(1, pins, out pinsFetched);
     
       if (pins[0] != null) {
         pins[0].QueryId(out videoPin);
@@ -160,10 +160,10 @@ namespace CorePlayer {
         if (hideCursor != value) {
           hideCursor = value;
           if (hideCursor) {
-            ShowCursor((OABool)0);
+            ShowCursor(OABool.False);
           }
           else {
-            ShowCursor((OABool)(-1));
+            ShowCursor(OABool.True);
           }
         }
       }

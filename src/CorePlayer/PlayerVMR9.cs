@@ -33,18 +33,18 @@ namespace CorePlayer
 			config9.SetRenderingMode(VMR9Mode.Windowed);			
 			config9.SetRenderingPrefs(VMR9RenderPrefs.DoNotRenderBorder);
 
-			IVMRAspectRatioControl9 aspectRatio = videoRenderer as IVMRAspectRatioControl9;
+			IVMRAspectRatioControl9 aspectRatioControl = videoRenderer as IVMRAspectRatioControl9;
 			// Aspect correction is turned off here because ApplyVideoPosition sets source and
 			// destination rectangles itself.
-			aspectRatio.SetAspectRatioMode(VMRAspectRatioMode.None);
+			aspectRatioControl.SetAspectRatioMode(VMRAspectRatioMode.None);
 
 			if(useYUV)
 			{						
 				((IVMRMixerControl9) videoRenderer).SetMixingPrefs(VMR9MixerPrefs.NoDecimation | VMR9MixerPrefs.BiLinearFiltering | VMR9MixerPrefs.RenderTargetYUV);
 			}
 						
-			IVMRDeinterlaceControl9 c = videoRenderer as IVMRDeinterlaceControl9;			
-			c.SetDeinterlacePrefs(VMR9DeinterlacePrefs.NextBest);							
+			IVMRDeinterlaceControl9 deinterlaceControl = videoRenderer as IVMRDeinterlaceControl9;			
+			deinterlaceControl.SetDeinterlacePrefs(VMR9DeinterlacePrefs.NextBest);							
 
 			videoRendererName = "VMR9 Video Renderer";
 			filterGraph.AddFilter(videoRenderer, videoRendererName);			
@@ -70,8 +70,8 @@ namespace CorePlayer
 
 		protected override void ApplyVideoPosition(VideoFrame videoFrame)
 		{			
-			IVMRAspectRatioControl9 aspectRatio = videoRenderer as IVMRAspectRatioControl9;
-			aspectRatio.SetAspectRatioMode(VMRAspectRatioMode.None);			
+			IVMRAspectRatioControl9 aspectRatioControl = videoRenderer as IVMRAspectRatioControl9;
+			aspectRatioControl.SetAspectRatioMode(VMRAspectRatioMode.None);			
 			
 			DsRect source = videoFrame.SourceRectangle;
 			DsRect destination = videoFrame.DestinationRectangle;
