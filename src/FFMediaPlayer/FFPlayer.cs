@@ -670,7 +670,7 @@ namespace FFMediaPlayer
             return null;
         }
 
-        new public bool HandleMessage(ref Message m)
+        public bool HandleMessage(ref Message m)
         {
             if (m.Msg == WM_GRAPHNOTIFY)
             {

@@ -22,7 +22,7 @@ namespace FFMediaPlayer
 
         #region General Playback
         /// <summary>
-        /// Seek baward key
+        /// Seek backward key
         /// </summary>
         private Keys seekBackward = Keys.Left;
         /// <summary>

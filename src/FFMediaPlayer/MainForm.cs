@@ -2564,7 +2564,7 @@ namespace FFMediaPlayer
             int dragSize = 10;
             int resizeSize = 20;
             sizeMode = SizeMode.None;
-            if (x < resizeSize) {  // left third
+            if (x < resizeSize) {  // left strip
                 // && binds tighter than ||, so inside the 20-pixel left strip any y within 20
                 // pixels of the top selects TopLeft. Likewise any y within 10 pixels of the bottom
                 // selects BottomLeft. The right-strip tests below follow the same pattern. Side
@@ -2582,7 +2582,7 @@ namespace FFMediaPlayer
                     sizeMode = SizeMode.Left;
                 }
             }
-            else if (x > window.Width - resizeSize) {  // right third
+            else if (x > window.Width - resizeSize) {  // right strip
                 if (x > window.Width - dragSize && y < resizeSize || y < dragSize) {
                     this.Cursor = Cursors.SizeNESW;
                     sizeMode = SizeMode.TopRight;
@@ -2596,7 +2596,7 @@ namespace FFMediaPlayer
                     sizeMode = SizeMode.Right;
                 }
             }
-            else {  // middle third
+            else {  // between the strips
                 if (y < dragSize) {
                     this.Cursor = Cursors.SizeNS;
                     sizeMode = SizeMode.Top;

@@ -23,7 +23,7 @@ namespace FFMediaPlayer
 
             this.TabStop = false; 
 
-            // This style frees the system from painting the background becuase cotrol
+            // This style frees the system from painting the background because the control
             // always draws its entire surface, so time delay is eliminated.
             this.SetStyle(ControlStyles.AllPaintingInWmPaint, true); 
             this.SetStyle(ControlStyles.UserPaint, true);

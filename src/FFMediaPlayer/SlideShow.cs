@@ -167,17 +167,17 @@ namespace FFMediaPlayer
 				Shuffle();
 			}
 			
-			string url = ImageList[CurrentIndex++]as String;
+			string path = ImageList[CurrentIndex++]as String;
 			Image image = null;
 			try
 			{
-				if (!File.Exists(url))
+				if (!File.Exists(path))
 				{					
 					image = null;
 				}
 				else
 				{							
-					image = Image.FromFile(url);
+					image = Image.FromFile(path);
 				}
 			}
 			catch
@@ -203,18 +203,18 @@ namespace FFMediaPlayer
 		
 		private static void Shuffle()
 		{
-			ArrayList temp = new ArrayList();
+			ArrayList shuffled = new ArrayList();
 			// Fisher-Yates-style draw: each step moves a random remaining entry to the new list.
 			// An empty list stays empty.
 			Random r = new Random();
 			while (ImageList.Count > 0)
 			{
 				int i = r.Next(ImageList.Count);
-				Object url = ImageList[i];
+				Object path = ImageList[i];
 				ImageList.RemoveAt(i);
-				temp.Add(url);
+				shuffled.Add(path);
 			}			
-			ImageList = temp;
+			ImageList = shuffled;
 			CurrentIndex = 0;
 			newFiles = 0;
 		}
