@@ -25,7 +25,6 @@ namespace ContextMenuExtension
 	
 		#region Functions
 
-		// FUNCTION: ContextMenuItem::ContextMenuItem
 		/// <summary>
 		/// Constructor
 		/// </summary>
@@ -37,17 +36,15 @@ namespace ContextMenuExtension
 			this.text=text;
 			this.help=help;
 			this.commandId=commandId;
-		} // End:ContextMenuItem::ContextMenuItem
+		}
 
-		// FUNCTION: ContextMenuItem::ContextMenuItem
 		/// <summary>
 		/// Constructor
 		/// </summary>
 		public ContextMenuItem()
 		{
-		} // End:ContextMenuItem::ContextMenuItem
+		}
 
-		// FUNCTION: ContextMenuItem::InsertMenuItem
 		/// <summary>
 		/// Inserts the menu item into the shell context menu
 		/// </summary>
@@ -73,9 +70,8 @@ namespace ContextMenuExtension
 			// 100, three items take 100, 101 and 102 and the caller is left with 103.
 			menuId=id++;
 			position++;
-		} // End:ContextMenuItem::InsertMenuItem
+		}
 		
-		// FUNCTION: ContextMenuItem::GetMenuItemWithId
 		/// <summary>
 		/// Searches by ID for this menu item
 		/// </summary>
@@ -87,7 +83,7 @@ namespace ContextMenuExtension
 			// children.
 			if (this.commandId==commandId) return this;
 			return null;		
-		} // End:ContextMenuItem::GetMenuItemWithId
+		}
 
 		#endregion Functions
 	
@@ -167,26 +163,22 @@ namespace ContextMenuExtension
 		{
 		}
 		
-		// FUNCTION: ContextMenuWrapper::OnQueryContextMenu
 		/// <summary>
 		/// Called before the context menu is displayed.
 		/// </summary>
 		protected abstract void OnQueryContextMenu();
 
-		// FUNCTION: ContextMenuWrapper::InitializeMenu
 		/// <summary>
 		/// Called upon Initialize.
 		/// </summary>
 		protected abstract void InitializeMenu();
 
-		// FUNCTION: OnMenuItemClick
 		/// <summary>
 		/// Called when a menu item is chosen.
 		/// </summary>
 		/// <param name="item">The clicked menu item</param>
 		protected abstract void OnMenuItemClick(ContextMenuItem item);		
 
-		// FUNCTION: OnOpenFiles
 		/// <summary>
 		/// Called when files are opened inline
 		/// </summary>
@@ -195,7 +187,6 @@ namespace ContextMenuExtension
 		/// <param name="ctrl">ctrl key state</param>
 		protected abstract void OnOpenFiles(string[] files, bool shift, bool ctrl);
 
-		// FUNCTION: QueryContextMenu
 		/// <summary>
 		/// This method is called before the context menu is shown.
 		/// </summary>
@@ -252,7 +243,6 @@ namespace ContextMenuExtension
 			return(nMenuItemsAdded);
 		}
 
-		// FUNCTION: ContextMenuWrapper::GetCommandString
 		/// <summary>
 		/// When the user chooses a menu item that was registered by your shell extension, the shell sends the WM_COMMAND message to the owner window. See Handling Menu Messages. The shell then calls GetCommandString with the idCmd parameter set to the offset value of the menu item.
 		/// </summary>
@@ -285,7 +275,6 @@ namespace ContextMenuExtension
 			}
 		}
 
-		// FUNCTION: ContextMenuWrapper::InvokeCommand
 		/// <summary>
 		/// Called by the shell after the user has chosen a menu item that was registered by your handler. 
 		/// </summary>
@@ -307,9 +296,8 @@ namespace ContextMenuExtension
 			catch(Exception)
 			{
 			}
-		} // End:ContextMenuWrapper::InvokeCommand
+		}
 
-		// FUNCTION: ContextMenuWrapper::Initialize
 		/// <summary>
 		/// Initialize function
 		/// </summary>
@@ -364,9 +352,8 @@ namespace ContextMenuExtension
 				return -1;
 			}
 			return((int)HRESULT.S_OK);
-		} // End:ContextMenuWrapper::Initialize
+		}
 
-		// FUNCTION: DragEnter
 		/// <summary>
 		/// Called when a drag operation enters the Shell folder. 
 		/// </summary>
@@ -382,7 +369,6 @@ namespace ContextMenuExtension
 			return 0;
 		}
 
-		// FUNCTION: DragOver
 		/// <summary>
 		/// Called repeatedly in a drag-and-drop operation as long as the object being dragged remains within the Shell folder. 
 		/// </summary>
@@ -396,7 +382,6 @@ namespace ContextMenuExtension
 			return 0;
 		}
 
-		// FUNCTION: DragLeave
 		/// <summary>
 		/// Called when the drag operation for the Shell object was cancelled or when the object was dropped. 
 		/// </summary>
@@ -406,7 +391,6 @@ namespace ContextMenuExtension
 			return 0;
 		}
 
-		// FUNCTION: Drop
 		/// <summary>
 		/// Called when the file is dragged into our folder
 		/// </summary>
@@ -471,7 +455,6 @@ namespace ContextMenuExtension
 
 		#region Helper Functions
 
-		// FUNCTION: ContextMenuWrapper::CreateMenuItems
 		/// <summary>
 		/// Creates Menu Items
 		/// </summary>
@@ -493,9 +476,8 @@ namespace ContextMenuExtension
 			// This is one past the last id assigned, which makes the difference from idCmdFirst
 			// the item count.
 			return firstCmd;
-		} // End:ContextMenuWrapper::CreateMenuItems
+		}
 				
-		// FUNCTION: ContextMenuWrapper::GetItemWithId
 		/// <summary>
 		/// Searches the menu tree for the item with a specific ID
 		/// </summary>
@@ -512,9 +494,8 @@ namespace ContextMenuExtension
 				if (item!=null) break;
 			}
 			return item;
-		} // End:ContextMenuWrapper::GetItemWithId
+		}
 
-		// FUNCTION: ContextMenuWrapper::FillCommandString
 		/// <summary>
 		/// Fills the command description with a Unicode or ANSI description.
 		/// </summary>
@@ -549,7 +530,7 @@ namespace ContextMenuExtension
 				byte[] bytes=System.Text.Encoding.Default.GetBytes(text);
 				Marshal.Copy(bytes,0,commandString,bytes.Length);
 			}
-		} // End:ContextMenuWrapper::FillCommandString
+		}
 		#endregion Helper Functions
 	}
 }
