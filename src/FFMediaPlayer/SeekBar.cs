@@ -146,11 +146,7 @@ namespace FFMediaPlayer
 
                 // The measurement uses the same font family, size and weight that TextSize and
                 // TextBold apply to the time string, and it needs a window handle.
-                using (Graphics g = Graphics.FromHwnd(this.Handle))
-                using (Font font = new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular))
-                {
-                    this.messageMeasure = g.MeasureString(this.message, font);
-                }
+                this.messageMeasure = MeasureText(this.message);
 
                 // An empty message stops the fade at once, so MessageString and MessageAlpha
                 // return empty and 0.
@@ -233,11 +229,7 @@ namespace FFMediaPlayer
 
                 // The time string's size is measured again whenever the font changes. Changing
                 // Position or Duration alone does not update it.
-                using (Graphics g = Graphics.FromHwnd(this.Handle))
-                using (Font font = new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular))
-                {
-                    this.timeStringMeasure = g.MeasureString(this.TimeString, font);
-                }
+                this.timeStringMeasure = MeasureText(this.TimeString);
             }
         }
 
@@ -250,11 +242,7 @@ namespace FFMediaPlayer
             set
             {
                 bold = value;
-                using (Graphics g = Graphics.FromHwnd(this.Handle))
-                using (Font font = new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular))
-                {
-                    this.timeStringMeasure = g.MeasureString(this.TimeString, font);
-                }
+                this.timeStringMeasure = MeasureText(this.TimeString);
             }
         }
 
@@ -320,6 +308,18 @@ namespace FFMediaPlayer
 
             // Hours are not wrapped at 24, so long media still shows the full hour count.
             return String.Format("{0:D2}:{1:D2}:{2:D2}", hours, minutes, seconds);
+        }
+
+        /// <summary>
+        /// Measures text in the font of the time string.
+        /// </summary>
+        SizeF MeasureText(string text)
+        {
+            using (Graphics g = Graphics.FromHwnd(this.Handle))
+            using (Font font = new Font(FontFamily.GenericSansSerif, this.textSize, bold ? FontStyle.Bold : FontStyle.Regular))
+            {
+                return g.MeasureString(text, font);
+            }
         }
 
         #endregion
