@@ -150,11 +150,26 @@ namespace FFMediaPlayer
             {
                 // otherwise draw the pushed edges of a button without a pushed image (see
                 // OnRenderButtonBackground) around the same margin square
-                e.Graphics.DrawLine(Pens.Black, 3, 1, 3, this.Skin.ButtonSize - 5);
-                e.Graphics.DrawLine(Pens.Black, 3, 1, this.Skin.ButtonSize - 3, 1);
-                e.Graphics.DrawLine(Pens.LightGray, this.Skin.ButtonSize - 2, 2, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 5);
-                e.Graphics.DrawLine(Pens.LightGray, 4, this.Skin.ButtonSize - 5, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 5);
+                DrawPushedEdges(e.Graphics, new Rectangle(2, 0, this.Skin.ButtonSize - 2, this.Skin.ButtonSize - 2));
             }
+        }
+
+        /// <summary>
+        /// Draws the edges of a pushed button around a rectangle, for a skin without a pushed image.
+        /// </summary>
+        private static void DrawPushedEdges(Graphics g, Rectangle r)
+        {
+            // draw a black line down the left side
+            g.DrawLine(Pens.Black, r.X + 1, r.Y + 1, r.X + 1, r.Bottom - 3);
+
+            // draw a black line along the top
+            g.DrawLine(Pens.Black, r.X + 1, r.Y + 1, r.Right - 3, r.Y + 1);
+
+            // draw a light gray line down the right side
+            g.DrawLine(Pens.LightGray, r.Right - 2, r.Y + 2, r.Right - 2, r.Bottom - 3);
+
+            // draw a light gray line along the bottom that completes the rectangle.
+            g.DrawLine(Pens.LightGray, r.X + 2, r.Bottom - 3, r.Right - 2, r.Bottom - 3);
         }
 
         /// <summary>
@@ -248,17 +263,8 @@ namespace FFMediaPlayer
                 else
                 {
                     // otherwise, if a pushed button img is not specified by the skin,
-                    // draw a black line down the left side
-                    e.Graphics.DrawLine(Pens.Black, 1, 1, 1, e.Item.Height - 3);
-
-                    // draw a black line along the top
-                    e.Graphics.DrawLine(Pens.Black, 1, 1, e.Item.Width - 3, 1);
-
-                    // draw a light gray line down the right side
-                    e.Graphics.DrawLine(Pens.LightGray, e.Item.Width - 2, 2, e.Item.Width - 2, e.Item.Height - 3);
-
-                    // draw a light gray line along the bottom that completes the rectangle.
-                    e.Graphics.DrawLine(Pens.LightGray, 2, e.Item.Height - 3, e.Item.Width - 2, e.Item.Height - 3);
+                    // draw the pushed edges around the whole item
+                    DrawPushedEdges(e.Graphics, new Rectangle(0, 0, e.Item.Width, e.Item.Height));
                 }
             }
         }
