@@ -1,8 +1,13 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using ContextMenuExtension;
+using FFMediaPlayer;
 using Xunit;
 
 namespace FFPlayer.Tests
@@ -81,6 +86,45 @@ namespace FFPlayer.Tests
 			Assert.True(ext.Done.WaitOne(5000));
 			Assert.Equal(new[] { "/m/a.wav", "/m/b.avi" }, ext.Dropped);
 			Assert.True(ext.Ctrl && !ext.Shift);
+		}
+
+		[Fact]
+		public void FilesAddedToAPlayerTheShellStartedFollowItsRememberedPlaylist()
+		{
+			Install.WriteInstallPath();
+			string remembered = Path.GetTempFileName(), added = Path.GetTempFileName();
+			Playlist.ListView = new ListView();
+			Playlist saved = new Playlist();
+			saved.Add(new[] { remembered });
+			saved.Save();
+			// The shell's part: it sends its command as soon as the player it started answers.
+			System.Windows.Forms.Timer shell = new System.Windows.Forms.Timer { Interval = 1 };
+			shell.Tick += delegate
+			{
+				MediaRemote remote = MediaRemote.GetMediaRemote(Process.GetCurrentProcess().Id);
+				if (remote != null)
+				{
+					shell.Stop();
+					remote.AddFiles(new[] { added });
+				}
+			};
+			shell.Start();
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new[] { "/remote" });
+			try
+			{
+				DateTime timeout = DateTime.Now.AddSeconds(5);
+				while (player.Playlist.Length < 2 && DateTime.Now < timeout)
+				{
+					Application.DoEvents();
+				}
+				Assert.Equal(new[] { remembered, added }, player.Playlist.Items.Select(i => i.File.FullName));
+				Assert.Equal(2, Playlist.ListView.Items.Count);
+			}
+			finally
+			{
+				shell.Dispose();
+				player.MediaRemote.Unregister();
+			}
 		}
 	}
 }

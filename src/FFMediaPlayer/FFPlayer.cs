@@ -140,6 +140,10 @@ namespace FFMediaPlayer
 				mainForm.UpdateMenu();
 				mainForm.UpdateTitle();
 				mainForm.UpdateProgressbar();
+
+				// Published once the remembered playlist is loaded, so that a command from a second
+				// start or the shell runs after the load and not under it.
+				StartMediaRemote();
             }
 			catch (Exception e)
 			{
@@ -204,7 +208,6 @@ namespace FFMediaPlayer
 			this.Volume = Settings.Volume;
 
 			StartKeyboardHook();
-			StartMediaRemote();
 
 		}
 
