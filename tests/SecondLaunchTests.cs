@@ -20,6 +20,8 @@ namespace FFPlayer.Tests
 			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
 			try
 			{
+				// A playlist that an earlier test saved comes back with the player.
+				player.ClearFiles();
 				string file = Path.GetTempFileName();
 				MediaRemote remote = MediaRemote.WaitGetMediaRemote(Process.GetCurrentProcess().Id, 5);
 				remote.AddFiles(new[] { "/a", file, file });
