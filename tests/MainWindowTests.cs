@@ -210,6 +210,30 @@ namespace FFPlayer.Tests
 				Directory.Delete(dir, true);
 				Assert.False(player.OpenFile(player.Playlist.CurrentFile));
 				Assert.Equal(2, player.Playlist.Length);
+
+				// Two entries of one missing file are two failures; the file after them plays.
+				dir = MakeDir();
+				string missing = Path.Combine(dir, "b.wav");
+				File.WriteAllText(missing, "");
+				player.ClearFiles();
+				player.Playlist.Add(new[] { missing, missing, PlayerBaseTests.WriteAvi("vids") });
+				File.Delete(missing);
+				player.OpenFile(player.Playlist.CurrentFile);
+				Assert.Equal(CorePlayer.MediaStatus.Playing, player.Status);
+				player.Stop();
+
+				// Directory mode: the missing file's folder holds only files that fail too, then
+				// the folder itself is gone.
+				Settings.DirectoryMode = true;
+				File.Delete(Path.Combine(dir, "list.m3u"));
+				File.WriteAllText(Path.Combine(dir, "c.wav"), "");
+				File.WriteAllText(missing, "");
+				player.ClearFiles();
+				player.AddFiles(new[] { missing });
+				File.Delete(missing);
+				Assert.False(player.OpenFile(player.Playlist.CurrentFile));
+				Directory.Delete(dir, true);
+				Assert.False(player.OpenFile(player.Playlist.CurrentFile));
 			}
 			finally
 			{

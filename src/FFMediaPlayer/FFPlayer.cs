@@ -387,7 +387,8 @@ namespace FFMediaPlayer
 		private void OpenNextFile()
 		{
 			DirectoryInfo dir = this.playlist.CurrentFile.File.Directory;
-			string [] filePaths = Directory.GetFiles(dir.FullName);
+			// A folder that is gone, such as an unplugged drive's, lists no files.
+			string [] filePaths = dir.Exists ? Directory.GetFiles(dir.FullName) : new string [0];
             List<string> files = new List<string>(filePaths);
 
             if (!Settings.OpenUnknownFiles)
@@ -440,7 +441,8 @@ namespace FFMediaPlayer
 		private void OpenPreviousFile()
 		{
 			DirectoryInfo dir = this.playlist.CurrentFile.File.Directory;
-			string [] filePaths = Directory.GetFiles(dir.FullName);
+			// A folder that is gone, such as an unplugged drive's, lists no files.
+			string [] filePaths = dir.Exists ? Directory.GetFiles(dir.FullName) : new string [0];
             List<string> files = new List<string>(filePaths);
 
             if (!Settings.OpenUnknownFiles)
@@ -631,23 +633,19 @@ namespace FFMediaPlayer
                 }
                 // A file that is missing or rejected is treated as finished, so playback moves on
                 // the same way it does at the end of a file, until the run of failures comes back
-                // to the file it started with.
-                if (this.playlist.Length >= 1 && file.File.FullName != firstFailedFile)
+                // to an entry, or in directory mode a file of the folder, that already failed in it.
+                if (this.playlist.Length >= 1 && failedFiles.Add(file.Index + file.File.FullName))
                 {
-                    if (firstFailedFile == null)
-                    {
-                        firstFailedFile = file.File.FullName;
-                    }
                     OnFileEnd();
                 }
-                firstFailedFile = null;
+                failedFiles.Clear();
                 this.mainForm.UpdateTitle();
                 return false;
             }
             return true;
         }
 
-        private string firstFailedFile;
+        private HashSet<string> failedFiles = new HashSet<string>();
 
         private string[] ShowFileDialog(bool addFiles)
         {
