@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using FFMediaPlayer;
@@ -247,6 +248,23 @@ namespace FFPlayer.Tests
 			SlideShow.Initialize(new Panel());
 			SlideShow.Start();
 			SlideShow.Stop();
+		}
+
+		[Fact]
+		public void AspectComboShowsTheLastRatioAlone()
+		{
+			FFMediaPlayer.FFPlayer player = new FFMediaPlayer.FFPlayer(new string[0]);
+			try
+			{
+				player.AspectRatio = 4.0 / 3.0;
+				player.AspectRatio = 16.0 / 9.0;
+				ToolStripComboBox combo = (ToolStripComboBox)typeof(MainForm).GetField("mitAspectCombo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player.MainForm);
+				Assert.Equal((16.0 / 9.0).ToString(), combo.Text);
+			}
+			finally
+			{
+				player.MediaRemote.Unregister();
+			}
 		}
 
 		[Fact]

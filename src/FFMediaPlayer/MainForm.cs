@@ -1548,7 +1548,10 @@ namespace FFMediaPlayer
             mitAspect43.Checked = (aspect == 4.0 / 3.0);
             mitAspect169.Checked = (aspect == 16.0 / 9.0);
             mitAspect1610.Checked = (aspect == 16.0 / 10.0);
-            mitAspectCombo.SelectedText = aspect.ToString();
+            // The text is replaced, not added to, and not while the user is typing in the combo.
+            if (!mitAspectCombo.Selected) {
+                mitAspectCombo.Text = aspect.ToString();
+            }
         }
 
         public void SetOverscan(float overscan) {
