@@ -82,7 +82,11 @@ namespace FFPlayer.Tests
 			ext.DragEnter(data, 8, 0, out effect);
 			ext.DragOver(8, 0, out effect);
 			Assert.Equal((uint)DROPEFFECT.COPY, effect);
+			// Drop is handed the effects the source allows (copy, move and link) and answers the
+			// one it performed.
+			effect = 7;
 			Assert.Equal(0, ext.Drop(data, 8, 0, ref effect));
+			Assert.Equal((uint)DROPEFFECT.COPY, effect);
 			Assert.True(ext.Done.WaitOne(5000));
 			Assert.Equal(new[] { "/m/a.wav", "/m/b.avi" }, ext.Dropped);
 			Assert.True(ext.Ctrl && !ext.Shift);

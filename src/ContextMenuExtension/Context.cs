@@ -415,7 +415,8 @@ namespace ContextMenuExtension
 				//Check if any files of our wanted format is supported.
 				int hr=pDataObj.QueryGetData(ref format);
 				// S_OK (0) means CF_HDROP is available. Any other format is ignored and Drop still
-				// returns 0.
+				// returns 0, with no effect performed.
+				pdwEffect=(uint)DROPEFFECT.NONE;
 				if (hr==(int)HRESULT.S_OK)
 				{
 					//STORAGE MEDIUM DATA 
@@ -443,6 +444,8 @@ namespace ContextMenuExtension
 					// this thread's key state, which is the host's own under Mono.
 					int keys=grfKeyState & 0xC;
 					(new OnOpenFilesDelegate(OnOpenFiles)).BeginInvoke(files, keys==4, keys==8, null, null);
+					// The files are copied into the playlist; the source keeps them.
+					pdwEffect=(uint)DROPEFFECT.COPY;
 				}
 			}
 			catch
