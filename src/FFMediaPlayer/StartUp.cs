@@ -66,6 +66,13 @@ namespace FFMediaPlayer
 						{
 							if(args != null && args.Length > 0)
 							{
+								// The running copy reads names against its own working folder, so
+								// files and folders named relative to this one are made full first;
+								// the switch stays as it is.
+								for(int i = args[0] == "/a" || args[0] == "/i" ? 1 : 0; i < args.Length; i++)
+									if(File.Exists(args[i]) || Directory.Exists(args[i]))
+										args[i] = Path.GetFullPath(args[i]);
+
 								// "/a" and "/i" choose add or insert. Any other first argument
 								// opens the whole argument list, switch included.
 								switch (args[0])
