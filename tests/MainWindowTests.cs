@@ -223,8 +223,9 @@ namespace FFPlayer.Tests
 				Assert.Equal(CorePlayer.MediaStatus.Playing, player.Status);
 				player.Stop();
 
-				// Directory mode: the missing file's folder holds only files that fail too, then
-				// the folder itself is gone.
+				// Directory mode: the missing file's folder holds only files that fail too; then
+				// files that play, of which the one next to the missing file opens; then the
+				// folder itself is gone.
 				Settings.DirectoryMode = true;
 				File.Delete(Path.Combine(dir, "list.m3u"));
 				File.WriteAllText(Path.Combine(dir, "c.wav"), "");
@@ -233,6 +234,15 @@ namespace FFPlayer.Tests
 				player.AddFiles(new[] { missing });
 				File.Delete(missing);
 				Assert.False(player.OpenFile(player.Playlist.CurrentFile));
+				File.Copy(PlayerBaseTests.WriteAvi("vids"), Path.Combine(dir, "c.avi"));
+				File.Copy(PlayerBaseTests.WriteAvi("vids"), Path.Combine(dir, "d.avi"));
+				File.WriteAllText(missing, "");
+				player.ClearFiles();
+				player.AddFiles(new[] { missing });
+				File.Delete(missing);
+				player.OpenFile(player.Playlist.CurrentFile);
+				Assert.Equal("c.avi", player.Playlist.CurrentFile.File.Name);
+				player.Stop();
 				Directory.Delete(dir, true);
 				Assert.False(player.OpenFile(player.Playlist.CurrentFile));
 			}

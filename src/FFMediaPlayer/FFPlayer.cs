@@ -404,11 +404,14 @@ namespace FFMediaPlayer
 
 				string current = this.playlist.CurrentFile.File.FullName.ToLower();
 				// Finds the first sorted entry at or after the current file and opens the one
-				// after it. If nothing compares at or after the current file, nothing happens.
+				// after it, or that entry itself when the current file is not listed, such as a
+				// missing one. If nothing compares at or after the current file, nothing happens.
 				for (int i = 0; i < filePaths.Length; i++)
 				{
 					if (comp.Compare(filePaths[i], current) >= 0)
 					{
+						if (comp.Compare(filePaths[i], current) > 0)
+							i--;
 						if (i < filePaths.Length - 1)
 						{
 							// A single path replaces the playlist, so directory mode keeps the
@@ -458,11 +461,14 @@ namespace FFMediaPlayer
 
 				string current = this.playlist.CurrentFile.File.FullName.ToLower();
 				// Walks backwards to the last entry at or before the current file and opens the
-				// one before it. Wrap-around happens only with PlaylistLoop.
+				// one before it, or that entry itself when the current file is not listed.
+				// Wrap-around happens only with PlaylistLoop.
 				for (int i = filePaths.Length - 1; i >= 0; i--)
 				{
 					if (comp.Compare(filePaths[i].ToLower(), current) <= 0)
 					{
+						if (comp.Compare(filePaths[i].ToLower(), current) < 0)
+							i++;
 						if (i > 0)
 						{
 							this.OpenFiles(new string [] { filePaths[i - 1] });
