@@ -46,18 +46,17 @@ namespace FFPlayer.Tests
 			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(Path.Combine(dir, "b.wav"), "");
-			// As start.sh, the runtime runs under the name FFPlayer.exe, so the second start finds
-			// the first; a display of its own keeps the media keys away from the tests' players.
+			// Both starts go through start.sh, on this build's output, so the second finds the
+			// first; a display of its own keeps the media keys away from the tests' players.
 			string bin = AppDomain.CurrentDomain.BaseDirectory;
 			string remembered = Path.Combine(bin, "playlist.dat");
 			File.Delete(remembered);
-			string second = Path.Combine(bin, "runtime", "FFPlayer.exe") + " " + Path.Combine(bin, "FFPlayer.exe");
-			string run = "mkdir -p runtime; cp -n $(readlink -f $(command -v mono)) runtime/FFPlayer.exe; "
-				+ "runtime/FFPlayer.exe FFPlayer.exe /remote & w=$(xdotool search --sync --onlyvisible --name 'FF Player'); "
-				+ "(cd " + dir + " && " + second + " /a b.wav); xdotool key --window $w alt+F4; wait";
+			string startScript = Path.GetFullPath(Path.Combine(bin, "../../../../start.sh"));
+			string run = startScript + " /remote & w=$(xdotool search --sync --onlyvisible --name 'FF Player'); "
+				+ "(cd " + dir + " && " + startScript + " /a b.wav); xdotool key --window $w alt+F4; wait";
 			ProcessStartInfo start = new ProcessStartInfo("xvfb-run", "-a bash -c \"" + run + "\"");
 			start.UseShellExecute = false;
-			start.WorkingDirectory = bin;
+			start.EnvironmentVariables["FFPLAYER_OUT"] = bin;
 			Assert.True(Process.Start(start).WaitForExit(30000));
 			using (Stream stream = File.OpenRead(remembered))
 				Assert.Equal(Path.Combine(dir, "b.wav"), ((List<PlaylistItem>)new BinaryFormatter().Deserialize(stream))[0].File.FullName);
