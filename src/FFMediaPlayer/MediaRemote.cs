@@ -51,7 +51,7 @@ namespace FFMediaPlayer {
         }
 
         private IpcChannel CreateChannel() {
-            IpcChannel Channel = null;
+            IpcChannel ipcChannel = null;
             try {
                 IDictionary properties = new Hashtable();
                 properties["portName"] = IpcName;
@@ -62,11 +62,11 @@ namespace FFMediaPlayer {
                     // Access to the port is limited to the current Windows user name.
                     properties["authorizedGroup"] = identity.Name;
                 }
-                Channel = new IpcChannel(properties, null, null);
+                ipcChannel = new IpcChannel(properties, null, null);
             }
             catch(Exception) {
             }
-            return Channel;
+            return ipcChannel;
         }
 
         /// <summary>
@@ -85,20 +85,20 @@ namespace FFMediaPlayer {
             return Remote;
         }
         public static MediaRemote GetMediaRemote(int processId) {
-            IpcChannel Channel;
+            IpcChannel clientChannel;
             try {
-                Channel = (IpcChannel)ChannelServices.GetChannel("ipc");
+                clientChannel = (IpcChannel)ChannelServices.GetChannel("ipc");
             }
             catch(Exception) {
-                Channel = null;
+                clientChannel = null;
             }
             // A client needs a registered channel too; a plain IpcChannel with no port name is
             // enough to send calls.
-            if(Channel == null) {
+            if(clientChannel == null) {
                 try {
-                    Channel = new IpcChannel();
+                    clientChannel = new IpcChannel();
                     // Not secured: Mono's IpcChannel throws for ensureSecurity true.
-                    ChannelServices.RegisterChannel(Channel, false);
+                    ChannelServices.RegisterChannel(clientChannel, false);
                 }
                 catch(Exception exc) {
                     MessageBox.Show(exc.ToString());

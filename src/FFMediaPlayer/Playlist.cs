@@ -194,9 +194,9 @@ namespace FFMediaPlayer
                     // When the pool is used up, it is refilled with every position.
                     if (indices.Count == 0)
                         ShuffleNow();
-                    int r = rand.Next(indices.Count);
-                    CurrentIndex = indices[r];
-                    indices.RemoveAt(r);
+                    int poolIndex = rand.Next(indices.Count);
+                    CurrentIndex = indices[poolIndex];
+                    indices.RemoveAt(poolIndex);
                 }
                 else
                 {
@@ -229,9 +229,9 @@ namespace FFMediaPlayer
                 {
                     if (indices.Count == 0)
                         ShuffleNow();
-                    int r = rand.Next(indices.Count);
-                    CurrentIndex = indices[r];
-                    indices.RemoveAt(r);
+                    int poolIndex = rand.Next(indices.Count);
+                    CurrentIndex = indices[poolIndex];
+                    indices.RemoveAt(poolIndex);
                 }
                 else
                 {
@@ -416,10 +416,10 @@ namespace FFMediaPlayer
                 {
                     stream = File.Open(playlistFile, FileMode.Open, FileAccess.Read, FileShare.Read);
                     BinaryFormatter formatter = new BinaryFormatter();
-                    Object obj = formatter.Deserialize(stream);
-                    if (obj != null)
+                    Object deserialized = formatter.Deserialize(stream);
+                    if (deserialized != null)
                     {
-                        list = obj as List<PlaylistItem>;
+                        list = deserialized as List<PlaylistItem>;
                         foreach (PlaylistItem item in list)
                         {
                             ListView.Items.Add(item);
@@ -490,13 +490,13 @@ namespace FFMediaPlayer
         {
             get
             {
-                List<PlaylistItem> l = new List<PlaylistItem>();
+                List<PlaylistItem> selected = new List<PlaylistItem>();
                 foreach (PlaylistItem item in list)
                 {
                     if (item.Selected)
-                        l.Add(item);
+                        selected.Add(item);
                 }
-                return l;
+                return selected;
             }
         }
 

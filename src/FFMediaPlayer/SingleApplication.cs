@@ -120,7 +120,7 @@ namespace FFMediaPlayer
 		/// </summary>
 		public static int GetCurrentProcess()
 		{
-			Process proc = IsAlreadyRunning();
+			Process proc = FindRunningInstance();
 			if (proc != null)
 			{
 				SwitchToInstance(proc.MainWindowHandle);
@@ -130,7 +130,7 @@ namespace FFMediaPlayer
 			return -1;
 		}
 
-		private static Process IsAlreadyRunning()
+		private static Process FindRunningInstance()
 		{
 			Process me = Process.GetCurrentProcess();
 
