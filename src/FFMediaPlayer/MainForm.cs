@@ -2214,13 +2214,13 @@ namespace FFMediaPlayer
         /// a zero denominator produces Infinity (or NaN for 0:0) instead of an exception.
         /// </summary>
         private void mitAspectCombo_TextUpdate(object sender, EventArgs e) {
-            string[] args = mitAspectCombo.Text.Split(":".ToCharArray());
-            if (args != null && args.Length == 2) {
-                if (args[0].EndsWith("%")) {
-                    args[0] = args[0].Substring(0, args[0].Length - 2);
+            string[] parts = mitAspectCombo.Text.Split(":".ToCharArray());
+            if (parts != null && parts.Length == 2) {
+                if (parts[0].EndsWith("%")) {
+                    parts[0] = parts[0].Substring(0, parts[0].Length - 2);
                 }
                 int num = 0, denom = 0;
-                if (int.TryParse(args[0], out num) && int.TryParse(args[1], out denom)) {
+                if (int.TryParse(parts[0], out num) && int.TryParse(parts[1], out denom)) {
                     mediaPlayer.AspectRatio = (double)num / denom;
 
                     mitAspect1610.Checked = false;
@@ -2310,15 +2310,15 @@ namespace FFMediaPlayer
         /// </summary>
         private void mitZoomCombo_TextUpdate(object sender, EventArgs e) {
             int selstart = mitZoomCombo.SelectionStart;
-            string[] list = mitZoomCombo.Text.Split("\r".ToCharArray());
-            if (list != null && list.Length > 0) {
-                if (list[0].EndsWith("%")) {
+            string[] lines = mitZoomCombo.Text.Split("\r".ToCharArray());
+            if (lines != null && lines.Length > 0) {
+                if (lines[0].EndsWith("%")) {
                     // This drops the last two characters. "150  %" becomes "150 ", which
                     // int.TryParse accepts because trailing white space is allowed.
-                    list[0] = list[0].Substring(0, list[0].Length - 2);
+                    lines[0] = lines[0].Substring(0, lines[0].Length - 2);
                 }
                 int value = -1;
-                if (int.TryParse(list[0], out value)) {
+                if (int.TryParse(lines[0], out value)) {
                     // Values below 25 are not applied, but the text is still rewritten.
                     if (value >= 25) {
                         SetZoom(value);
@@ -2530,7 +2530,7 @@ namespace FFMediaPlayer
         private void MainForm_MouseDown(object sender, MouseEventArgs e) {
             cursor = this.PointToScreen(new Point(e.X, e.Y));
             oldBounds = this.Bounds;
-            GetSizeMode(e.X, e.Y, this.Bounds);
+            UpdateSizeMode(e.X, e.Y, this.Bounds);
 
             if (sizeMode != SizeMode.None) {
                 resize = true;
@@ -2540,7 +2540,7 @@ namespace FFMediaPlayer
         private void MainForm_MouseMove(object sender, MouseEventArgs e) {
             // The zone is fixed once a drag or resize starts, so crossing zones mid-gesture does
             // not change the mode.
-            if (!drag && !resize) GetSizeMode(e.X, e.Y, this.Bounds);
+            if (!drag && !resize) UpdateSizeMode(e.X, e.Y, this.Bounds);
             All_MouseMove(sender, e);
         }
 
@@ -2563,48 +2563,48 @@ namespace FFMediaPlayer
         /// together. The corner strips are 20 pixels wide and the edges are 10 pixels deep. When no
         /// zone matches, resize is cleared as well, so a resize can only begin from a zone.
         /// </summary>
-        private void GetSizeMode(int x, int y, System.Drawing.Rectangle window) {
-            int dragSize = 10;
-            int resizeSize = 20;
+        private void UpdateSizeMode(int x, int y, System.Drawing.Rectangle window) {
+            int edgeSize = 10;
+            int stripSize = 20;
             sizeMode = SizeMode.None;
-            if (x < resizeSize) {  // left strip
+            if (x < stripSize) {  // left strip
                 // && binds tighter than ||, so inside the 20-pixel left strip any y within 20
                 // pixels of the top selects TopLeft. Likewise any y within 10 pixels of the bottom
                 // selects BottomLeft. The right-strip tests below follow the same pattern. Side
                 // modes only apply within 10 pixels of the edge.
-                if (x < dragSize && y < resizeSize || y < resizeSize) {
+                if (x < edgeSize && y < stripSize || y < stripSize) {
                     this.Cursor = Cursors.SizeNWSE;
                     sizeMode = SizeMode.TopLeft;
                 }
-                else if (x < dragSize && y > window.Height - resizeSize || y > window.Height - dragSize) {
+                else if (x < edgeSize && y > window.Height - stripSize || y > window.Height - edgeSize) {
                     this.Cursor = Cursors.SizeNESW;
                     sizeMode = SizeMode.BottomLeft;
                 }
-                else if (x < dragSize) {
+                else if (x < edgeSize) {
                     this.Cursor = Cursors.SizeWE;
                     sizeMode = SizeMode.Left;
                 }
             }
-            else if (x > window.Width - resizeSize) {  // right strip
-                if (x > window.Width - dragSize && y < resizeSize || y < dragSize) {
+            else if (x > window.Width - stripSize) {  // right strip
+                if (x > window.Width - edgeSize && y < stripSize || y < edgeSize) {
                     this.Cursor = Cursors.SizeNESW;
                     sizeMode = SizeMode.TopRight;
                 }
-                else if (x > window.Width - dragSize && y > window.Height - resizeSize || y > window.Height - dragSize) {
+                else if (x > window.Width - edgeSize && y > window.Height - stripSize || y > window.Height - edgeSize) {
                     this.Cursor = Cursors.SizeNWSE;
                     sizeMode = SizeMode.BottomRight;
                 }
-                else if (x > window.Width - dragSize) {
+                else if (x > window.Width - edgeSize) {
                     this.Cursor = Cursors.SizeWE;
                     sizeMode = SizeMode.Right;
                 }
             }
             else {  // between the strips
-                if (y < dragSize) {
+                if (y < edgeSize) {
                     this.Cursor = Cursors.SizeNS;
                     sizeMode = SizeMode.Top;
                 }
-                else if (y > window.Height - dragSize) {
+                else if (y > window.Height - edgeSize) {
                     this.Cursor = Cursors.SizeNS;
                     sizeMode = SizeMode.Bottom;
                 }
@@ -2881,7 +2881,7 @@ namespace FFMediaPlayer
         /// </summary>
         private void splitPanel_MouseMove(object sender, MouseEventArgs e) {
             if (split) {
-                int posY = Cursor.Position.Y - cursor.Y;
+                int deltaY = Cursor.Position.Y - cursor.Y;
                 // The smallest playlist height is 24 plus the splitter and seek bar heights.
                 int minHeight = 24 + this.pnlSplitter.Height + this.progressBar.Height; // border + splitter + progress
 
@@ -2889,13 +2889,13 @@ namespace FFMediaPlayer
 
                 // For example, with a 150-pixel list, a drag of -200 would give -50, so the list
                 // is clamped to the minimum and the window shrinks only by 150 minus that minimum.
-                if (this.oldListSize + posY < minHeight) {
+                if (this.oldListSize + deltaY < minHeight) {
                     this.Height = oldBounds.Height - (oldListSize - minHeight);
                     this.pnlPlaylist.Height = minHeight;
                 }
                 else {
-                    this.Height = oldBounds.Height + posY;
-                    this.pnlPlaylist.Height = this.oldListSize + posY;
+                    this.Height = oldBounds.Height + deltaY;
+                    this.pnlPlaylist.Height = this.oldListSize + deltaY;
                 }
                 // The size is saved on every move, not only on release.
                 Settings.PlaylistSize = this.pnlPlaylist.Height;
