@@ -80,12 +80,12 @@ namespace FFMediaPlayer
             string[] valueNames = rk.GetValueNames();
 
             int localversion = 0;
-            foreach (string value in valueNames)
+            foreach (string valueName in valueNames)
             {
                 localversion = 0;
-                if (value.Length > 0 && int.TryParse(value, out localversion))
+                if (valueName.Length > 0 && int.TryParse(valueName, out localversion))
                 {
-                    version = value;
+                    version = valueName;
                 }
             }
 

@@ -79,7 +79,7 @@ namespace FFMediaPlayer
             set
             {
                 this.pos = value;
-                this.position = this.GetTimeString(this.pos);
+                this.positionText = this.GetTimeString(this.pos);
             }
         }
 
@@ -92,7 +92,7 @@ namespace FFMediaPlayer
             set
             {
                 this.dur = value;
-                this.duration = this.GetTimeString(this.dur);
+                this.durationText = this.GetTimeString(this.dur);
             }
         }
 
@@ -110,19 +110,19 @@ namespace FFMediaPlayer
 
         public string StringDuration
         {
-            get { return this.duration; }
+            get { return this.durationText; }
         }
 
         public string StringPosition
         {
-            get { return this.position; }
+            get { return this.positionText; }
         }
 
         public string TimeString
         {
             get
             {
-                return String.Format("{0} / {1}", position, duration);
+                return String.Format("{0} / {1}", positionText, durationText);
             }
         }
 
@@ -289,8 +289,8 @@ namespace FFMediaPlayer
         #endregion
         #region Private members
 
-        string position = String.Empty;
-        string duration = String.Empty;
+        string positionText = String.Empty;
+        string durationText = String.Empty;
 
         System.Drawing.Image image;
 

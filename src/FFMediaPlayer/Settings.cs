@@ -321,7 +321,7 @@ namespace FFMediaPlayer {
             RegistryKey progIdKey = Registry.ClassesRoot.CreateSubKey(RegName);
             progIdKey.SetValue(String.Empty, RegName);
             string path = System.IO.Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Remove(0, 6), Process.GetCurrentProcess().ProcessName + ".exe");
-            string exeName = "\"" + path + "\"";
+            string quotedPath = "\"" + path + "\"";
             RegistryKey subKey = progIdKey.CreateSubKey(@"DefaultIcon");
             // ",0" selects the first icon resource in the exe.
             subKey.SetValue(String.Empty, path + ",0");
@@ -334,7 +334,7 @@ namespace FFMediaPlayer {
             subKey.Close();
             subKey = progIdKey.CreateSubKey(@"shell\open\command");
             // The quotes keep paths with spaces intact. %L passes the long file name.
-            subKey.SetValue(String.Empty, exeName + " \"%L\"");
+            subKey.SetValue(String.Empty, quotedPath + " \"%L\"");
             subKey.Close();
             progIdKey.Close();
         }
