@@ -316,7 +316,7 @@ namespace CorePlayer
 
 		public void SeekSkip(int seconds)
 		{
-			Seek(CurrentPosition + seconds * 10000000L);
+			Seek(CurrentPosition + seconds * TimeSpan.TicksPerSecond);
 		}
 
 		public long CurrentPosition
@@ -353,7 +353,7 @@ namespace CorePlayer
 		/// </summary>
 		public string GetRelativeTime(double relativePosition)
 		{
-			return new TimeSpan((long) (relativePosition * Duration) / 10000000 * 10000000).ToString();
+			return new TimeSpan((long) (relativePosition * Duration) / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond).ToString();
 		}
 
 		public bool CanSeek

@@ -728,11 +728,11 @@ namespace FFMediaPlayer
                         // Positions are in 100 ns units: dividing by 10,000 gives milliseconds,
                         // by 10,000,000 whole seconds. WParam 0 returns the current position in
                         // ms and any other value returns the length in seconds.
-                        m.Result = new IntPtr(videoPlayer.CurrentPosition / 10000);
+                        m.Result = new IntPtr(videoPlayer.CurrentPosition / TimeSpan.TicksPerMillisecond);
                     }
                     else
                     {
-                        m.Result = new IntPtr(videoPlayer.Duration / 10000000);
+                        m.Result = new IntPtr(videoPlayer.Duration / TimeSpan.TicksPerSecond);
                     }
                 }
             }

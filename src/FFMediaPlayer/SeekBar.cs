@@ -298,7 +298,7 @@ namespace FFMediaPlayer
         {
             // Positions are 100 ns ticks; 10,000,000 ticks make a second, and the remainder is
             // truncated. For example, 37,250,000,000 ticks gives 3725 s, which is "01:02:05".
-            int seconds = (int)(time / 10000000); // 100 ns ticks
+            int seconds = (int)(time / TimeSpan.TicksPerSecond); // 100 ns ticks
 
             int hours = seconds / 3600;
 
