@@ -25,13 +25,13 @@ namespace CorePlayer {
       videoRenderer = new EnhancedVideoRenderer() as IBaseFilter;
       videoRendererName = "Enhanced Video Renderer";
 
-      object o;
+      object service;
       Guid riid = typeof(IMFVideoDisplayControl).GUID;
       // The EVR hands out its display control only through IMFGetService under the render service;
       // a failed HRESULT throws here, so nothing after this runs without a control.
-      int hr = (videoRenderer as IMFGetService).GetService(ref MFServiceIdentifiers.MR_VIDEO_RENDER_SERVICE, ref riid, out o);
+      int hr = (videoRenderer as IMFGetService).GetService(ref MFServiceIdentifiers.MR_VIDEO_RENDER_SERVICE, ref riid, out service);
       DsError.ThrowExceptionForHR(hr);
-      videoDisplayControl = (IMFVideoDisplayControl)o;
+      videoDisplayControl = (IMFVideoDisplayControl)service;
 
       // Set up the renderer and resizer
       hr = videoDisplayControl.SetVideoWindow(Fullscreen ? fscontrol.Handle : control.Handle);

@@ -55,16 +55,16 @@ namespace CorePlayer
 			// control must already have a top-level parent, or TopLevelControl is null here.
 			mediaEventEx.SetNotifyWindow(control.TopLevelControl.Handle, WM_GRAPHNOTIFY, IntPtr.Zero);
 
-			IEnumPins ppEnum = null;
-			IPin[] pPin = new IPin[1];
+			IEnumPins pinEnum = null;
+			IPin[] pins = new IPin[1];
 			int pinsFetched = 0;		
-			videoRenderer.EnumPins(out ppEnum);			
+			videoRenderer.EnumPins(out pinEnum);			
 			// Only the first pin is taken; its id is kept in videoPin. If there is none, videoPin
 			// stays unchanged.
-			ppEnum.Next(1, pPin, out pinsFetched);
-			if(pPin[0] != null)
+			pinEnum.Next(1, pins, out pinsFetched);
+			if(pins[0] != null)
 			{
-				pPin[0].QueryId(out videoPin);
+				pins[0].QueryId(out videoPin);
 			}					
 		}
 

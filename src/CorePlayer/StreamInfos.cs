@@ -112,15 +112,15 @@ namespace CorePlayer
 
 		public ArrayList GetStreams(StreamType type)
 		{
-			ArrayList temp = new ArrayList();
+			ArrayList matching = new ArrayList();
 			foreach(StreamInfo s in streams)
 			{
 				if(s.Type == type)
 				{
-					temp.Add(s);					
+					matching.Add(s);					
 				}				
 			}
-			return temp;
+			return matching;
 		}
 
 		public bool IsAMStreamSelect

@@ -17,7 +17,7 @@ namespace FFMediaPlayer
         private Panel panelControls;
         private ToolTip toolTip;
         private Panel panelSeekbar;
-        private ListBox listBox1;
+        private ListBox focusHolder;
         private bool visible;
     
         MoveEffect effect;
@@ -58,7 +58,7 @@ namespace FFMediaPlayer
             // another window becomes the focused window, then the
             // window is hidden, which breaks the fullscreen controls. 
             // This fixed the problem..           
-            listBox1.Focus();
+            focusHolder.Focus();
         }
 
         #region Component Designer generated code
@@ -81,7 +81,7 @@ namespace FFMediaPlayer
             this.panelControls = new System.Windows.Forms.Panel();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
             this.panelSeekbar = new System.Windows.Forms.Panel();
-            this.listBox1 = new System.Windows.Forms.ListBox();
+            this.focusHolder = new System.Windows.Forms.ListBox();
             this.panelSeekbar.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -105,20 +105,20 @@ namespace FFMediaPlayer
             // 
             // panelSeekbar
             // 
-            this.panelSeekbar.Controls.Add(this.listBox1);
+            this.panelSeekbar.Controls.Add(this.focusHolder);
             this.panelSeekbar.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelSeekbar.Location = new System.Drawing.Point(0, 24);
             this.panelSeekbar.Name = "panelSeekbar";
             this.panelSeekbar.Size = new System.Drawing.Size(608, 32);
             this.panelSeekbar.TabIndex = 2;
             // 
-            // listBox1
+            // focusHolder
             // 
-            this.listBox1.FormattingEnabled = true;
-            this.listBox1.Location = new System.Drawing.Point(59, 10);
-            this.listBox1.Name = "listBox1";
-            this.listBox1.Size = new System.Drawing.Size(120, 95);
-            this.listBox1.TabIndex = 0;
+            this.focusHolder.FormattingEnabled = true;
+            this.focusHolder.Location = new System.Drawing.Point(59, 10);
+            this.focusHolder.Name = "focusHolder";
+            this.focusHolder.Size = new System.Drawing.Size(120, 95);
+            this.focusHolder.TabIndex = 0;
             // 
             // FullscreenControls
             // 
@@ -186,15 +186,15 @@ namespace FFMediaPlayer
         public void AddSeekbar(Control seekBar)
         {
             panelSeekbar.Controls.Add(seekBar);
-            // Keeps listBox1 behind the seek bar that shares this panel; RemoveFocus still gives
+            // Keeps focusHolder behind the seek bar that shares this panel; RemoveFocus still gives
             // it focus.
-            listBox1.SendToBack();
+            focusHolder.SendToBack();
         }
 
         public void RemoveControl()
         {   
             panelControls.Controls.Clear();
-            // This also removes listBox1 from panelSeekbar.
+            // This also removes focusHolder from panelSeekbar.
             panelSeekbar.Controls.Clear();
         }
 

@@ -132,10 +132,10 @@ namespace FFMediaPlayer
 				lock(Panel)
 				{
 					// The calling thread's priority is lowered for the repaint only.
-					ThreadPriority backup = Thread.CurrentThread.Priority;
+					ThreadPriority previousPriority = Thread.CurrentThread.Priority;
 					Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 					Panel.Refresh();
-					Thread.CurrentThread.Priority = backup;
+					Thread.CurrentThread.Priority = previousPriority;
 					Painting = false;	
 				}
 			}
@@ -147,10 +147,10 @@ namespace FFMediaPlayer
 			// runs.
 			lock(Buffer)
 			{				
-				ThreadPriority backup = Thread.CurrentThread.Priority;
+				ThreadPriority previousPriority = Thread.CurrentThread.Priority;
 				Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 				g.DrawImageUnscaled(Buffer, 0, 0);
-				Thread.CurrentThread.Priority = backup;
+				Thread.CurrentThread.Priority = previousPriority;
 			}
 		}
 		

@@ -168,24 +168,24 @@ namespace FFMediaPlayer.Effects {
                 break;
             case ProgressTypes.Sine:
                 // (1 + cos(pi + t*pi)) / 2: slow at both ends; at half duration it gives 0.5.
-                double val = diff.Ticks * Math.PI / duration.Ticks;
-                val += Math.PI;
-                result = Math.Cos(val);
+                double sineAngle = diff.Ticks * Math.PI / duration.Ticks;
+                sineAngle += Math.PI;
+                result = Math.Cos(sineAngle);
                 result++;
                 result /= 2;
                 break;
             case ProgressTypes.SineStart:
                 // Quarter cosine, 1 + cos(pi + t*pi/2): slow start, reaching 1 at full duration.
-                double val1 = diff.Ticks * Math.PI / (duration.Ticks * 2);
-                val1 += Math.PI;
-                result = Math.Cos(val1);
+                double sineStartAngle = diff.Ticks * Math.PI / (duration.Ticks * 2);
+                sineStartAngle += Math.PI;
+                result = Math.Cos(sineStartAngle);
                 result++;
                 break;
             case ProgressTypes.SineEnd:
-                double val2 = diff.Ticks * Math.PI / (duration.Ticks * 2);
+                double sineEndAngle = diff.Ticks * Math.PI / (duration.Ticks * 2);
                 // cos(1.5*pi + t*pi/2) = sin(t*pi/2): fast start, slow finish.
-                val2 += Math.PI * 1.5;
-                result = Math.Cos(val2);
+                sineEndAngle += Math.PI * 1.5;
+                result = Math.Cos(sineEndAngle);
                 break;
             case ProgressTypes.SmoothStart:
                 result = (double)diff.Ticks / duration.Ticks;
