@@ -26,7 +26,7 @@ namespace DirectShowLib
 		private Control notify;
 		private int notifyMessage;
 		private IntPtr notifyData;
-		private long duration, position, keyFrame;
+		private long duration, position, keyFramePeriod;
 		private DateTime since;
 		private bool running, audio;
 		private double rate = 1;
@@ -67,7 +67,7 @@ namespace DirectShowLib
 				return VFW_E_UNSUPPORTED_STREAM;
 			}
 			duration = media.Duration;
-			keyFrame = media.FramePeriod;
+			keyFramePeriod = media.FramePeriod;
 			AddFilter(new FilterBase(), lpcwstrFile);
 			if (media.Form == "AVI ")
 			{
@@ -215,10 +215,10 @@ namespace DirectShowLib
 			if ((dwCurrentFlags & AMSeekingSeekingFlags.AbsolutePositioning) != 0)
 			{
 				long target = pCurrent.ToInt64();
-				if ((dwCurrentFlags & AMSeekingSeekingFlags.SeekToKeyFrame) != 0 && keyFrame > 0)
+				if ((dwCurrentFlags & AMSeekingSeekingFlags.SeekToKeyFrame) != 0 && keyFramePeriod > 0)
 				{
 					// every frame of an AVI without index is a key frame
-					target = (target + keyFrame / 2) / keyFrame * keyFrame;
+					target = (target + keyFramePeriod / 2) / keyFramePeriod * keyFramePeriod;
 				}
 				lock (events)
 				{
@@ -351,7 +351,7 @@ namespace DirectShowLib
 		/// <summary>In 100 ns units.</summary>
 		public long Duration
 		{
-			get { return Form == "AVI " ? Frames * FramePeriod : DataSize * 10000000 / ByteRate; }
+			get { return Form == "AVI " ? Frames * FramePeriod : DataSize * TimeSpan.TicksPerSecond / ByteRate; }
 		}
 
 		private static string FourCC(BinaryReader reader)

@@ -12,9 +12,9 @@
 #include <X11/Xlib.h>
 
 typedef struct {
-	uint32_t d1;
-	uint16_t d2, d3;
-	uint8_t d4[8];
+	uint32_t Data1;
+	uint16_t Data2, Data3;
+	uint8_t Data4[8];
 } CLSID;
 
 struct frame {
@@ -60,7 +60,7 @@ static void *show_frame(void *arg)
 }
 
 int OleCreatePropertyFrame(void *owner, unsigned x, unsigned y, const uint16_t *caption, unsigned objects,
-	void **units, unsigned pages, const CLSID *ids, unsigned lcid, unsigned reserved, void *reserved2)
+	void **unknowns, unsigned pages, const CLSID *ids, unsigned lcid, unsigned reserved, void *reserved2)
 {
 	struct frame *f = calloc(1, sizeof *f);
 	pthread_t thread;
@@ -72,7 +72,7 @@ int OleCreatePropertyFrame(void *owner, unsigned x, unsigned y, const uint16_t *
 	for (f->count = 0; f->count < pages && f->count < 8; f->count++) {
 		const CLSID *c = &ids[f->count];
 		snprintf(f->lines[f->count], sizeof f->lines[0], "Page {%08X-%04X-%04X-%02X%02X-%02X%02X%02X%02X%02X%02X}",
-			c->d1, c->d2, c->d3, c->d4[0], c->d4[1], c->d4[2], c->d4[3], c->d4[4], c->d4[5], c->d4[6], c->d4[7]);
+			c->Data1, c->Data2, c->Data3, c->Data4[0], c->Data4[1], c->Data4[2], c->Data4[3], c->Data4[4], c->Data4[5], c->Data4[6], c->Data4[7]);
 	}
 	if (pthread_create(&thread, NULL, show_frame, f) != 0) {
 		free(f);
