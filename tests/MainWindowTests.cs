@@ -41,13 +41,13 @@ namespace FFPlayer.Tests
 		{
 			string dir = MakeDir();
 			Playlist.ListView = new ListView();
-			Playlist p = new Playlist();
-			p.Add(new[] { Path.Combine(dir, "list.m3u") });
-			p.Save();
+			Playlist saved = new Playlist();
+			saved.Add(new[] { Path.Combine(dir, "list.m3u") });
+			saved.Save();
 			Playlist.ListView = new ListView();
-			Playlist q = new Playlist();
-			q.Load();
-			Assert.Equal(p.Items.Select(i => i.File.FullName), q.Items.Select(i => i.File.FullName));
+			Playlist loaded = new Playlist();
+			loaded.Load();
+			Assert.Equal(saved.Items.Select(i => i.File.FullName), loaded.Items.Select(i => i.File.FullName));
 			Assert.Equal(2, Playlist.ListView.Items.Count);
 		}
 

@@ -60,8 +60,7 @@ namespace FFPlayer.Tests
 			ProcessStartInfo start = new ProcessStartInfo("xvfb-run", "-a bash -c \"" + run + "\"");
 			start.UseShellExecute = false;
 			start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
-			Process display = Process.Start(start);
-			bool ended = display.WaitForExit(30000);
+			bool ended = Process.Start(start).WaitForExit(30000);
 			if (!ended)
 			{
 				Process.Start("pkill", "-f \"^mono FFPlayer.exe /remote\"").WaitForExit();
